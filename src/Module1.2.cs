@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using NationalInstruments.SignalExpress.UI;
 using MFCMIFC80;
 
 internal partial class Module1

@@ -1,6 +1,4 @@
 using System;
-using NationalInstruments.SignalExpress.Shared;
-using NationalInstruments.SignalExpress.UI;
 
 internal static unsafe partial class Module1
 {

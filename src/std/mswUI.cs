@@ -16,8 +16,6 @@ using System.Security;
 using System.Security.Permissions;
 using System.Threading;
 using Microsoft.VisualC;
-using NationalInstruments.SignalExpress.Shared;
-using NationalInstruments.SignalExpress.UI;
 using b;
 
 namespace std
