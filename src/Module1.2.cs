@@ -425,7 +425,7 @@ internal partial class Module1
     {
         if (InterlockedDecrement((int*)((int)self + 124)) == 0)
         {
-            SendMessageW(*((HWND__**)self + 8), ReleaseDispatchMessage, 0u, 0);
+            SendMessageW((HWND__*)*((int*)self + 8), ReleaseDispatchMessage, 0u, 0);
         }
     }
 
@@ -618,7 +618,7 @@ internal partial class Module1
 
     internal static unsafe void InvokeItemSelectedDispatch(CmxuNotifyTarget.NotifyItemSelectedDispatch* self)
     {
-        DispatchItemSelected((CmxuNotifyTarget*)*((int*)self + 1), (NiimGuid*)((int)self + 12), *((HWND__**)self + 16), *((sbyte*)self + 68) != 0);
+        DispatchItemSelected((CmxuNotifyTarget*)*((int*)self + 1), (NiimGuid*)((int)self + 12), (HWND__*)*((int*)self + 16), *((sbyte*)self + 68) != 0);
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch* CreateItemSelectedDispatch(CmxuNotifyTarget.NotifyItemSelectedDispatch* self)
@@ -655,7 +655,7 @@ internal partial class Module1
 
     internal static unsafe void InvokeDelayedSelectedDispatch(CmxuNotifyTarget.NotifyDelayedSelectedDispatch* self, CmxuDispatchWnd* targetWnd)
     {
-        if (GetWindowThreadProcessId(*((HWND__**)targetWnd + 8), null) == GetWindowThreadProcessId(*((HWND__**)self + 16), null))
+        if (GetWindowThreadProcessId((HWND__*)*((int*)targetWnd + 8), null) == GetWindowThreadProcessId((HWND__*)*((int*)self + 16), null))
         {
             InvokeDispatch((CmxuNotifyTarget.BaseDispatch*)self, targetWnd);
         }
@@ -801,7 +801,7 @@ internal partial class Module1
         {
             if (block != null)
             {
-                constructed = ConstructSetActiveViewHelpDispatch(block, (NiimGuid*)((int)self + 12), *(_mxViewID*)((int)self + 64), *((HWND__**)self + 21), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*((int*)self + 22)), (std.ElementType*)((int)self + 92), (uint)(*((int*)self + 30)));
+                constructed = ConstructSetActiveViewHelpDispatch(block, (NiimGuid*)((int)self + 12), *(_mxViewID*)((int)self + 64), (HWND__*)*((int*)self + 21), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*((int*)self + 22)), (std.ElementType*)((int)self + 92), (uint)(*((int*)self + 30)));
                 done = true;
                 clone = constructed;
             }

@@ -54,6 +54,8 @@ internal static unsafe partial class Module1
 	internal static int bxx;
 	internal static bool bya;
 	internal static uint byg;
+	// The exit-list ends hold delegate*<void>* values; they are declared void* because the Mono
+	// runtime here aborts on a field whose type is a pointer to a function pointer.
 	internal static void* byh;
 	internal static void* byi;
 	internal static uint __native_dllmain_reason = uint.MaxValue;

@@ -805,10 +805,10 @@ internal partial class Module1
     }
     unsafe internal static void Tidy(std.WStringVector* d)
     {
-        std.ElementType* _First = *(std.ElementType**)((nint)d + (nint)12);
+        std.ElementType* _First = (std.ElementType*)*(int*)((nint)d + (nint)12);
         if (_First != null)
         {
-            std.ElementType* _Last = *(std.ElementType**)((nint)d + (nint)16);
+            std.ElementType* _Last = (std.ElementType*)*(int*)((nint)d + (nint)16);
             std.ElementType* destroy = _First;
             if (destroy != _Last)
             {
@@ -818,7 +818,7 @@ internal partial class Module1
                     destroy = (std.ElementType*)((nint)destroy + (nint)28);
                 } while (destroy != _Last);
             }
-            delete(*(void**)((nint)d + (nint)12));
+            delete((void*)*(int*)((nint)d + (nint)12));
         }
         *(int*)((nint)d + (nint)12) = 0;
         *(int*)((nint)d + (nint)16) = 0;

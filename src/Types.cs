@@ -20,7 +20,7 @@ internal struct CmxuActionStack { }
 /// <summary>Context handed to the context-update worker: the item count +0, the refresh count +4.</summary>
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuContext { }
-/// <summary>Hidden window that runs queued notifications: HWND +32, reference count +124.</summary>
+/// <summary>Hidden window that runs queued notifications: HWND +32, reference count +124 (1 when made).</summary>
 [StructLayout(LayoutKind.Sequential, Size = 128), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuDispatchWnd { }
 /// <summary>
@@ -35,20 +35,26 @@ internal struct CmxuExplorerFrame
 	/// <summary>tagMSG* +0, event +4, handled +8, reference count +12.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct PretranslateMsgInfo { }
 }
-/// <summary>Active help +0/+28/+32, topic +36/+64/+68, locked +69, alternate +72/+100/+104; floating help +108/+136, topic +140/+168, alternate +172/+200.</summary>
+/// <summary>
+/// Help strings with their context ids (and is-alternate flags): active help +0/+28/+32, topic
+/// +36/+64/+68, alternate +72/+100/+104; floating help +108/+136, topic +140/+168, alternate
+/// +172/+200. A topic overrides the alternate, which overrides the help; +69 forces the topics.
+/// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 204), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuHelpInfo { }
-/// <summary>Help window base: HWND +32, frame HWND +84, HTML view +88.</summary>
+/// <summary>Help window base: HWND +32, frame HWND +84 (takes the focus back), HTML view +88 (released on destroy).</summary>
 [StructLayout(LayoutKind.Sequential, Size = 96), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuItemHelpBase { }
 [StructLayout(LayoutKind.Sequential, Size = 96), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuItemHelpFloatingFrame { }
-/// <summary>Help pane: HWND +32, owner help window +100.</summary>
-[StructLayout(LayoutKind.Sequential, Size = 104), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
+/// <summary>Help pane: HWND +32, owner help window +100 (read as a whole pointer, hence 108 bytes).</summary>
+[StructLayout(LayoutKind.Sequential, Size = 108), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuItemHelpPane { }
 /// <summary>
-/// Help window: HWND +32, pane windows +88 and +104 with their expanded flags +96/+112 and floating
-/// flags +97/+113, splitter +116, current item +120, saved ratio +128, help info +140, layout deferral count +344.
+/// Help window: HWND +32, pane windows +88 and +104 (their text: the active and the floating help)
+/// with their selected flags +96/+112 (a selected pane keeps its 27-pixel caption in the splitter)
+/// and floating flags +97/+113, splitter (CniSplitterWnd*) +116, current item +120, splitter ratio
+/// saved while a pane is selected +128, help info +140, layout deferral count +344.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 352), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuItemHelpWnd { }
@@ -85,7 +91,11 @@ internal struct en { }
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct gb { }
 
-/// <summary>Notification target: vtable +0; each dispatch is vtable +0, target +4, item id +12.</summary>
+/// <summary>
+/// Notification target: vtable +0 (8-byte slots: 0 NotifySelectionDelayed, 1 NotifyItemSelected).
+/// Each dispatch is vtable +0 (its class's; slot 0 its delivery, if any), target +4 (0 in a clone),
+/// item id +12 (owned).
+/// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 64), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuNotifyTarget
 {
@@ -94,13 +104,15 @@ internal struct CmxuNotifyTarget
 	[StructLayout(LayoutKind.Sequential, Size = 64)] internal struct NotifyAddItemDispatch { }
 	[StructLayout(LayoutKind.Sequential, Size = 64)] internal struct NotifyRemoveItemDispatch { }
 	[StructLayout(LayoutKind.Sequential, Size = 64)] internal struct NotifyRemovingItemDispatch { }
-	/// <summary>Attribute count +64, attributes +68.</summary>
+	/// <summary>Attribute count +64, attributes +68 (the caller's array).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 72)] internal struct NotifyItemAttributeChangeDispatch { }
 	/// <summary>Context window +64, immediate +68.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 72)] internal struct NotifyItemSelectedDispatch { }
 	/// <summary>Context window +64.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 68)] internal struct NotifyDelayedSelectedDispatch { }
+	/// <summary>Values +64, +68, +72 (the constructor takes them as +64, +72, +68).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 76)] internal struct NotifyUpdateUIDispatch { }
+	/// <summary>Active views only +64, asynchronous +68, message +72, parameters +76 and +80.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 84)] internal struct NotifyUpdateItemViewsDispatch { }
 	/// <summary>Context +64, help type +68, help path +72, help context id +100.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 104)] internal struct NotifySetActiveHelpDispatch { }

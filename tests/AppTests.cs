@@ -115,7 +115,7 @@ public unsafe class AppTests
 		worker.Join();
 		Assert.Equal(1, *(int*)context);
 		CmxuViewCache* cache = New<CmxuViewCache>(64);
-		HWND__** found = New<HWND__*>(8);
+		HWND__** found = (HWND__**)Module1.@new(8u);
 		Assert.False(Module1.ViewCacheGetWindow(cache, found));
 		*(int*)((byte*)cache + 32) = 0x1234;
 		Assert.True(Module1.ViewCacheGetWindow(cache, found));
@@ -144,7 +144,7 @@ public unsafe class AppTests
 		Module1.NIIMInit(y, Guid.Empty, 1, "b");
 		Assert.True(Module1.AreDifferent((CNIIM*)x, y));
 		Guid* iid = New<Guid>(16);
-		void** ppv = New<IntPtr>(8);
+		void** ppv = (void**)Module1.@new(8u);
 		CmxuItemToolBar* bar = New<CmxuItemToolBar>(16);
 		*iid = Module1.IID_IUnknown;
 		Assert.Equal(0, Module1.QueryToolBarInterface((ToolBarWrapper*)((byte*)bar + 8), (_GUID*)iid, ppv));
