@@ -103,10 +103,7 @@ internal static unsafe partial class Module1
 
 	private static void ShowPaneHelp(int pane, std.ElementType* help)
 	{
-		fixed (char* text = StdWStringToString(help))
-		{
-			SetWindowTextW((HWND__*)*(int*)(pane + 32), text);
-		}
+		SetWindowTextW((HWND__*)*(int*)(pane + 32), WStringChars(help));
 	}
 
 	// Layout: a selected pane (+96 first, +112 second) keeps its 27-pixel caption, otherwise the

@@ -1,5 +1,3 @@
-using System;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Xunit;
 using HelpType = __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016;
@@ -8,7 +6,7 @@ using HelpType = __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016;
 [Collection("help")]
 public unsafe class HelpTests
 {
-	unsafe delegate bool Setter(CmxuHelpInfo* h, HelpType type, std.ElementType* help, uint id);
+	delegate bool Setter(CmxuHelpInfo* h, HelpType type, std.ElementType* help, uint id);
 	static readonly Setter[] Set = { Module1.SetItemHelp, Module1.SetItemHelpAlternate, Module1.SetItemHelpTopic };
 
 	static std.ElementType* W(string s)
@@ -18,7 +16,6 @@ public unsafe class HelpTests
 		return p;
 	}
 
-	static string S(std.ElementType* s) => Module1.StdWStringToString(s);
 	static CmxuHelpInfo* Info(void* w) => (CmxuHelpInfo*)((byte*)w + 140);
 	static HWND__* Pane(CmxuItemHelpWnd* w, int at) => *(HWND__**)(*(int*)((byte*)w + at) + 32);
 	static Win32Window Win(CmxuItemHelpWnd* w, int at) => Module1.GetWindow(Pane(w, at));
@@ -64,7 +61,7 @@ public unsafe class HelpTests
 		CmxuHelpInfo* h = Info(Module1.@new(352));
 		for (int i = 0; i < levels; i++)
 			Set[i](h, floating ? HelpType.mxHelpType_Floating : (HelpType)(i % 2 * 2), W("abc".Substring(i, 1)), (uint)i + 1);
-		Assert.Equal("abc".Substring(levels - 1, 1), S(floating ? Module1.GetFloatingHelpInfo(h) : Module1.GetActiveHelpInfo(h)));
+		Assert.Equal("abc".Substring(levels - 1, 1), Module1.StdWStringToString(floating ? Module1.GetFloatingHelpInfo(h) : Module1.GetActiveHelpInfo(h)));
 		Assert.Equal((uint)levels, floating ? Module1.GetFloatingHelpContextId(h) : Module1.GetActiveHelpContextId(h));
 		Assert.Equal(!floating && levels != 2, Module1.GetActiveHelpIsAlternate(h));
 	}
@@ -113,14 +110,11 @@ public unsafe class HelpTests
 		}
 		a[32] = a[68] = a[69] = a[104] = 1;
 		Module1.CopyHelpInfo((CmxuHelpInfo*)b, (CmxuHelpInfo*)a);
-		byte[] x = new byte[204], y = new byte[204];
-		Marshal.Copy((IntPtr)a, x, 0, 204);
-		Marshal.Copy((IntPtr)b, y, 0, 204);
-		Assert.Equal(x, y);
+		for (int i = 0; i < 204; i++)
+			Assert.Equal(a[i], b[i]);
 	}
 
-	// Clicking a pane (WM_NOTIFY) toggles it: the splitter keeps its 27-pixel caption, the other
-	// pane's flag is cleared; unselecting restores the ratio the splitter had.
+	// A click (WM_NOTIFY) toggles the pane and clears the other; unselecting restores the ratio.
 	[Theory]
 	[InlineData("2", true, false, "0 1 50 27 True True")]
 	[InlineData("1", true, false, "1 0 27 50 False False")]

@@ -2,6 +2,8 @@
 // screen, hand over to the explorer thread, call a few entry points on our own input, shut down.
 using System;
 using System.Diagnostics;
+using HelpType = __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016;
+using ImageType = __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031;
 
 internal static unsafe class Program
 {
@@ -31,12 +33,60 @@ internal static unsafe class Program
 			(Module1.HasTimer(*(HWND__**)((byte*)splash + 32), 200u) ? "running" : "killed"));
 		Module1.DestroyWindow(*(HWND__**)((byte*)splash + 32));
 
-		// EXPLORER
+		CmxuExplorerThread* explorer = Module1.StartExplorerThread();
+		ExplorerControl control = Module1.eed(Module1.edr());
+		_mxViewID data = new _mxViewID { Id = Guid.NewGuid() }, graph = new _mxViewID { Id = Guid.NewGuid() };
+		control.AddView(Module1.ToNETmxViewID(data), "Data");
+		control.AddView(Module1.ToNETmxViewID(graph), "Graph");
+		Console.WriteLine($"explorer: {control}");
+		Module1.ExplorerFrameHideView(null, data);
+		Console.WriteLine($"hide Data: {control}");
+		Module1.ExplorerFramePinView(null, data, 1);
+		Module1.ExplorerFramePinView(null, graph, 0);
+		Console.WriteLine($"pin Data, auto-hide Graph: {control}");
+		Console.WriteLine($"options of an unknown view: 0x{Module1.ExplorerFrameSetViewOptions(new _mxViewID { Instance = 9 }, 1, 0, 1):X8}");
+		fixed (char* title = "Limit", text = "Value out of range")
+		{
+			Module1.ExplorerFrameShowToolTip(1, 40, 60, title, text, ImageType.mxImageType_Icon, Module1.LoadCursorW(null, 32512));
+			Console.WriteLine($"tooltip with icon: {control}");
+			Module1.ExplorerFrameShowToolTip(1, 40, 80, title, text, ImageType.mxImageType_Warning, null);
+			Console.WriteLine($"tooltip without icon: {control}");
+		}
+		Module1.PostRefreshMessage();
+		System.Threading.SpinWait.SpinUntil(() => control.CompletedBatches > 0, 5000);
+		Console.WriteLine($"layout: {control}");
 
-		// HELP
+		CmxuItemHelpWnd* help = Module1.CreateItemHelpWnd(*(HWND__**)((byte*)main + 32));
+		CmxuHelpInfo* info = (CmxuHelpInfo*)((byte*)help + 140);
+		en* item = (en*)Module1.@new(4u);
+		*(int*)item = 1;
+		Module1.UpdateHelpForItem(help, item);
+		std.ElementType* page = (std.ElementType*)Module1.@new(28u);
+		Module1.SetLayoutDeferred(help, true);
+		Module1.StdWStringFromString(page, "intro.htm");
+		Module1.SetItemHelp(info, HelpType.mxHelpType_Active, page, 5u);
+		Module1.StdWStringFromString(page, "steps.htm");
+		Module1.SetItemHelpTopic(info, HelpType.mxHelpType_Active, page, 9u);
+		Module1.StdWStringFromString(page, "float.htm");
+		Module1.SetItemHelp(info, HelpType.mxHelpType_Floating, page, 3u);
+		Module1.SetLayoutDeferred(help, false);
+		Console.WriteLine($"help: active {Module1.StdWStringToString(Module1.GetActiveHelpInfo(info))} context {Module1.GetActiveHelpContextId(info)}, " +
+			$"floating {Module1.StdWStringToString(Module1.GetFloatingHelpInfo(info))} context {Module1.GetFloatingHelpContextId(info)}");
+		CniSplitterWnd* splitter = (CniSplitterWnd*)*(int*)((byte*)help + 116);
+		string Pane(int at)
+		{
+			Win32Window p = Module1.GetWindow(*(HWND__**)(*(int*)((byte*)help + at) + 32));
+			return $"{p.Text} {((p.Style & 0x10000000u) != 0 ? "shown" : "hidden")}";
+		}
+		foreach (int at in new[] { 88, 104 })
+		{
+			Module1.UpdatePaneSelection(help, (CmxuItemHelpPane*)*(int*)((byte*)help + at));
+			Console.WriteLine($"select pane +{at}: panes {Pane(88)}, {Pane(104)}; splitter visible {splitter->Visible[0]}/{splitter->Visible[1]}, sizes {splitter->Size[0]}/{splitter->Size[1]}");
+		}
 
 		// DIALOGS
 
+		Console.WriteLine($"explorer thread stopped: exit code {Module1.StopExplorerThread(explorer)}");
 		Module1.ShutdownApp(app);
 		Console.WriteLine($"stop: application {(Module1.IsMxInitialized() ? "running" : "stopped")}");
 		// UNLOAD
