@@ -12,7 +12,8 @@ internal static unsafe class Program
 		LanguageSupport* load = (LanguageSupport*)Module1.@new(4u);
 		Module1.ConstructLanguageSupport(load);
 		Module1.RunGuardedLoad(load);
-		Console.WriteLine($"load: users {Module1.bxx}, start-up pending {Module1.IsNativeStartupPending()}");
+		Module1.DisposeLanguageSupport(load);
+		Console.WriteLine($"load: users {Module1.bxx}, DLL attached {Module1.afxDllAttached}/{Module1.afxRawDllAttached}, start-up pending {Module1.IsNativeStartupPending()}");
 
 		CmxMaxApp* app = (CmxMaxApp*)Module1.@new(24u);
 		uint* flags = (uint*)Module1.@new(4u);
@@ -84,12 +85,37 @@ internal static unsafe class Program
 			Console.WriteLine($"select pane +{at}: panes {Pane(88)}, {Pane(104)}; splitter visible {splitter->Visible[0]}/{splitter->Visible[1]}, sizes {splitter->Size[0]}/{splitter->Size[1]}");
 		}
 
-		// DIALOGS
+		new System.Threading.Thread(() =>
+		{
+			Win32Window edit = null;
+			while (edit == null)
+			{
+				System.Threading.Thread.Sleep(10);
+				lock (Module1.windows) foreach (Win32Window w in Module1.windows.Values) if (w.Id == 11141) edit = w;
+			}
+			Module1.SendMessageW((HWND__*)edit.Parent, 0u, 0u, 0); // returns once the dialog waits for input
+			char* text = (char*)Module1.@new(14u);
+			for (int i = 0; i < 6; i++) text[i] = "Step 2"[i];
+			Module1.SendMessageW((HWND__*)edit.Handle, 0x0Cu, 0u, (int)text); // WM_SETTEXT: the user's typing
+			Module1.PostMessageW((HWND__*)edit.Parent, 0x111u, 1u, 0); // WM_COMMAND IDOK
+		}).Start();
+		Console.WriteLine($"rename: Step 1 -> {Module1.RenameItemDialog("Step 1") ?? "(cancelled)"}");
+		var owner = new Microsoft.VisualC.MFC.CWin32Window(*(HWND__**)((byte*)main + 32));
+		using (var form = new System.Windows.Forms.Form())
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 200 };
+			timer.Tick += (s, e) => { timer.Stop(); form.Close(); };
+			form.Shown += (s, e) => timer.Start();
+			Console.WriteLine($"form: {form.ShowDialog(owner)}, owner given 0x{owner.Handle.ToInt64():x}, " +
+				$"owner kept {(form.Owner == null ? "none" : "0x" + form.Owner.Handle.ToInt64().ToString("x"))}");
+		}
 
 		Console.WriteLine($"explorer thread stopped: exit code {Module1.StopExplorerThread(explorer)}");
 		Module1.ShutdownApp(app);
 		Console.WriteLine($"stop: application {(Module1.IsMxInitialized() ? "running" : "stopped")}");
-		// UNLOAD
+		Module1.OnProcessExit(null, EventArgs.Empty);
+		Console.WriteLine($"unload: users {Module1.bxx}, DLL attached {Module1.afxDllAttached}/{Module1.afxRawDllAttached}, " +
+			$"start-up pending {Module1.IsNativeStartupPending()}");
 		return 0;
 	}
 }
