@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Xunit;
 
+[Collection("Explorer")]
 public unsafe class AppTests
 {
 	static T* New<T>(uint size) where T : unmanaged => (T*)Module1.@new(size);
