@@ -86,7 +86,7 @@ internal static unsafe partial class Module1
 		lock (afxClasses) return afxClasses.ContainsKey(name);
 	}
 
-	internal static int AfxIsModuleDll() => 1;
+	internal static int AfxIsModuleDll() => typeof(Module1).Assembly.EntryPoint == null ? 1 : 0;
 
 	internal static HINSTANCE__* AfxGetInstanceHandleHelper() => (HINSTANCE__*)Marshal.GetHINSTANCE(typeof(Module1).Module);
 
