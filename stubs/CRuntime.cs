@@ -96,15 +96,7 @@ internal static unsafe partial class Module1
 		if (count == 0) return 0;
 		if (dest == null || src == null) return 22; // EINVAL
 		if (destSize < count) return 34; // ERANGE
-		byte* d = (byte*)dest, s = (byte*)src;
-		if (d < s)
-		{
-			for (uint i = 0; i < count; i++) d[i] = s[i];
-		}
-		else
-		{
-			for (uint i = count; i-- > 0;) d[i] = s[i];
-		}
+		Buffer.MemoryCopy(src, dest, destSize, count); // overlap-safe
 		return 0;
 	}
 

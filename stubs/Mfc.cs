@@ -81,11 +81,6 @@ internal static unsafe partial class Module1
 		}
 	}
 
-	internal static bool AfxIsClassRegistered(string name)
-	{
-		lock (afxClasses) return afxClasses.ContainsKey(name);
-	}
-
 	internal static int AfxIsModuleDll() => typeof(Module1).Assembly.EntryPoint == null ? 1 : 0;
 
 	internal static HINSTANCE__* AfxGetInstanceHandleHelper() => (HINSTANCE__*)Marshal.GetHINSTANCE(typeof(Module1).Module);

@@ -21,20 +21,6 @@ internal static unsafe partial class Module1
 		return (int)chars;
 	}
 
-	internal static int SysAllocString(char* s)
-	{
-		if (s == null)
-		{
-			return 0;
-		}
-		uint length = 0;
-		while (s[length] != '\0')
-		{
-			length++;
-		}
-		return SysAllocStringLen(s, length);
-	}
-
 	internal static void SysFreeString(uint bstr)
 	{
 		if (bstr != 0)

@@ -445,6 +445,4 @@ internal static unsafe partial class Module1
 	{
 		if (oleInitCount > 0) oleInitCount--;
 	}
-
-	internal static bool IsOleInitialized() => oleInitCount > 0;
 }
