@@ -191,7 +191,7 @@ internal static unsafe partial class Module1
 					return 1;
 				}), (ReleaseDispatchMessage, (wnd, wParam, lParam) =>
 				{
-					DestroyWindow(WindowGetParentHandle((CWnd*)wnd));
+					DestroyWindow(*(HWND__**)((byte*)wnd + 32));
 					delete((void*)wnd);
 					return 0;
 				}));
@@ -228,8 +228,6 @@ internal static unsafe partial class Module1
 		int result = DialogDoModal((CDialog*)dlg, (AFX_MSGMAP*)renameDialogMap, (d, pDX) => RenameDialogDataExchange((CmxuRenameItemDlg*)d, (CDataExchange*)pDX), (11141, "Edit"));
 		string edited = result == 1 ? new string(GetCharBufferData((ATL.AtlCharBuffer*)text)) : null;
 		AtlStringSet(text, null);
-		WindowGetParentHandle((CWnd*)((byte*)dlg + 120));
-		WindowGetParentHandle((CWnd*)dlg);
 		delete(dlg);
 		return edited;
 	}
@@ -246,8 +244,6 @@ internal static unsafe partial class Module1
 		}
 		CmxuPatentsDlg* dlg = (CmxuPatentsDlg*)@new(160u);
 		int result = DialogDoModal((CDialog*)dlg, (AFX_MSGMAP*)patentsDialogMap, (d, pDX) => DoDataExchange((CmxuPatentsDlg*)d, (CDataExchange*)pDX), (11068, "Static"));
-		WindowGetParentHandle((CWnd*)((byte*)dlg + 116));
-		WindowGetParentHandle((CWnd*)dlg);
 		delete(dlg);
 		return result;
 	}

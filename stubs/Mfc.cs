@@ -48,17 +48,28 @@ internal static unsafe partial class Module1
 		return handler;
 	}
 
+	/// <summary>
+	/// AfxWndProc: a message goes through the map's entry to the bound object, else to
+	/// DefWindowProcW; WM_NCDESTROY, the last message, unbinds the object from the window.
+	/// </summary>
+	private static Func<uint, uint, int, int> AfxWndProc(int hWnd, AFX_MSGMAP* map) => (msg, wParam, lParam) =>
+	{
+		int obj;
+		lock (afxHandleMap)
+		{
+			afxHandleMap.TryGetValue(hWnd, out obj);
+			if (msg == 0x82u) afxHandleMap.Remove(hWnd);
+		}
+		if (msg == 0x82u && obj != 0) *(int*)(obj + 32) = 0;
+		AfxMsgHandler handler = obj != 0 && map != null ? AfxFindMessageEntry(map, msg) : null;
+		return handler != null ? handler(obj, wParam, lParam) : DefWindowProcW((HWND__*)hWnd, msg, wParam, lParam);
+	};
+
 	/// <summary>CWnd::CreateEx: a window-table entry whose messages go through the map to the object.</summary>
 	internal static HWND__* AfxCreateWindow(CWnd* wnd, AFX_MSGMAP* map, string className, string text, uint style, HWND__* parent, int id)
 	{
-		HWND__* hWnd = null;
-		hWnd = CreateWindowW(className, text, style, parent, id, (msg, wParam, lParam) =>
-		{
-			int obj;
-			lock (afxHandleMap) afxHandleMap.TryGetValue((int)hWnd, out obj);
-			AfxMsgHandler handler = obj != 0 && map != null ? AfxFindMessageEntry(map, msg) : null;
-			return handler != null ? handler(obj, wParam, lParam) : DefWindowProcW(hWnd, msg, wParam, lParam);
-		});
+		HWND__* hWnd = CreateWindowW(className, text, style, parent, id, null);
+		GetWindow(hWnd).WndProc = AfxWndProc((int)hWnd, map);
 		WindowAttachHandle(wnd, hWnd);
 		return hWnd;
 	}
@@ -98,13 +109,15 @@ internal static unsafe partial class Module1
 		return 1;
 	}
 
-	/// <summary>Binds the member window to the dialog's control with this id.</summary>
+	/// <summary>Subclasses the dialog's control with this id and binds the member window to it.</summary>
 	internal static void DDX_Control(CDataExchange* pDX, int nIDC, CWnd* rControl)
 	{
 		if (*(int*)((byte*)rControl + 32) == 0)
 		{
-			HWND__* dialog = *(HWND__**)(*(int*)((byte*)pDX + 4) + 32);
-			WindowAttachHandle(rControl, GetDlgItem(dialog, nIDC));
+			HWND__* control = GetDlgItem(*(HWND__**)(*(int*)((byte*)pDX + 4) + 32), nIDC);
+			Win32Window w = GetWindow(control);
+			if (w.WndProc == null) w.WndProc = AfxWndProc((int)control, null);
+			WindowAttachHandle(rControl, control);
 		}
 	}
 

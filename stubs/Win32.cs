@@ -82,13 +82,19 @@ internal static unsafe partial class Module1
 	{
 		Win32Window w = GetWindow(hWnd);
 		if (w == null) return 0;
-		SendMessageW(hWnd, 2u, 0u, 0);
+		SendMessageW(hWnd, 2u, 0u, 0); // WM_DESTROY
+		var children = new List<int>();
 		lock (windows)
 		{
-			foreach (Win32Window child in new List<Win32Window>(windows.Values))
+			foreach (Win32Window child in windows.Values)
 			{
-				if (child.Parent == w.Handle) DestroyWindow((HWND__*)child.Handle);
+				if (child.Parent == w.Handle) children.Add(child.Handle);
 			}
+		}
+		foreach (int child in children) DestroyWindow((HWND__*)child);
+		SendMessageW(hWnd, 0x82u, 0u, 0); // WM_NCDESTROY, the window's last message
+		lock (windows)
+		{
 			windows.Remove(w.Handle);
 			zOrder.Remove(w.Handle);
 		}
