@@ -24,27 +24,11 @@
 internal static unsafe partial class Module1
 {
 	private static readonly int[] dispatchVtables = new int[10];
-	private static int notifyTargetVtable, dispatchMessageMap, renameDialogMap, patentsDialogMap;
+	private static int dispatchMessageMap, renameDialogMap, patentsDialogMap;
 
 	internal static uint ReleaseDispatchMessage => RegisterWindowMessageW(nameof(ReleaseDispatchMessage));
 
 	internal static uint InvokeDispatchMessage => RegisterWindowMessageW(nameof(InvokeDispatchMessage));
-
-	/// <summary>The default vtable of a notification target: the first commit's handlers.</summary>
-	internal static nint* NotifyTargetVtable()
-	{
-		lock (dispatchVtables)
-		{
-			if (notifyTargetVtable == 0)
-			{
-				nint* vtable = (nint*)@new(16u);
-				vtable[0] = (nint)(delegate*<CmxuNotifyTarget*, NiimGuid*, HWND__*, bool, void>)&NotifySelectionDelayed;
-				vtable[1] = (nint)(delegate*<CmxuNotifyTarget*, NiimGuid*, HWND__*, void>)&NotifyItemSelected;
-				notifyTargetVtable = (int)vtable;
-			}
-			return (nint*)notifyTargetVtable;
-		}
-	}
 
 	// The common part of the placement constructors: the class's vtable, no target, a copy of the id.
 	private static void ConstructDispatch(void* mem, int kind, nint deliver, NiimGuid* id)

@@ -17,7 +17,7 @@ namespace msclr.delegate_map.@internal
 
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuActionStack { }
-/// <summary>Context handed to the context-update worker: the item count +0, the refresh count +4.</summary>
+/// <summary>Context handed to the context-update worker: the count of updates it has run +0.</summary>
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct CmxuContext { }
 /// <summary>Hidden window that runs queued notifications: HWND +32, reference count +124 (1 when made).</summary>

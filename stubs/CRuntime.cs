@@ -96,7 +96,10 @@ internal static unsafe partial class Module1
 		if (count == 0) return 0;
 		if (dest == null || src == null) return 22; // EINVAL
 		if (destSize < count) return 34; // ERANGE
-		Buffer.MemoryCopy(src, dest, destSize, count); // overlap-safe
+		byte* d = (byte*)dest, s = (byte*)src;
+		// A destination above an overlapping source is copied from the end, so no byte is read after it is written.
+		if (d > s && d < s + count) for (uint i = count; i-- > 0;) d[i] = s[i];
+		else for (uint i = 0; i < count; i++) d[i] = s[i];
 		return 0;
 	}
 

@@ -82,6 +82,8 @@ internal static unsafe partial class Module1
 	{
 		*(Guid*)id = guid;
 		*(int*)((byte*)id + 16) = instance;
+		*(int*)((byte*)id + 20) = 0;
+		if (path == null) return;
 		char* text = (char*)@new((uint)(path.Length + 1) * 2);
 		for (int i = 0; i < path.Length; i++) text[i] = path[i];
 		*(int*)((byte*)id + 20) = (int)text;
@@ -89,8 +91,8 @@ internal static unsafe partial class Module1
 
 	internal static void NIIMCopy(NiimGuid* dst, NiimGuid* src)
 	{
-		char* path = *(char**)((byte*)src + 20);
-		NIIMInit(dst, *(Guid*)src, *(int*)((byte*)src + 16), path == null ? "" : new string(path));
+		char* path = (char*)*(int*)((byte*)src + 20);
+		NIIMInit(dst, *(Guid*)src, *(int*)((byte*)src + 16), path == null ? null : new string(path));
 	}
 
 	internal static string NIIMPath(NiimGuid* id) => *(int*)((byte*)id + 20) == 0 ? null : new string((char*)*(int*)((byte*)id + 20));

@@ -93,6 +93,15 @@ internal static unsafe partial class Module1
 		}
 		foreach (int child in children) DestroyWindow((HWND__*)child);
 		SendMessageW(hWnd, 0x82u, 0u, 0); // WM_NCDESTROY, the window's last message
+		var timerIds = new List<uint>();
+		lock (timers)
+		{
+			foreach (long key in timers.Keys)
+			{
+				if ((int)(key >> 32) == w.Handle) timerIds.Add((uint)key);
+			}
+		}
+		foreach (uint id in timerIds) KillTimer(hWnd, id);
 		lock (windows)
 		{
 			windows.Remove(w.Handle);
@@ -255,20 +264,27 @@ internal static unsafe partial class Module1
 		if (w == null) return 0;
 		long key = ((long)w.Handle << 32) | id;
 		KillTimer(hWnd, id);
-		var timer = new Timer(_ =>
+		Timer timer = null;
+		timer = new Timer(_ =>
 		{
 			LinkedList<QueuedMessage> q = QueueOf((uint)w.ThreadId);
-			lock (q)
+			// A tick is queued only while its timer is registered: KillTimer unregisters it under this lock before it purges the queue.
+			lock (timers)
 			{
-				// WM_TIMER is not queued twice for the same timer, as in Windows.
-				foreach (QueuedMessage m in q)
+				if (!timers.TryGetValue(key, out Timer current) || current != timer) return;
+				lock (q)
 				{
-					if (m.Hwnd == w.Handle && m.Message == WM_TIMER && m.WParam == id) return;
+					// WM_TIMER is not queued twice for the same timer, as in Windows.
+					foreach (QueuedMessage m in q)
+					{
+						if (m.Hwnd == w.Handle && m.Message == WM_TIMER && m.WParam == id) return;
+					}
 				}
+				Enqueue((uint)w.ThreadId, new QueuedMessage { Hwnd = w.Handle, Message = WM_TIMER, WParam = id });
 			}
-			Enqueue((uint)w.ThreadId, new QueuedMessage { Hwnd = w.Handle, Message = WM_TIMER, WParam = id });
-		}, null, elapseMs, elapseMs);
+		}, null, Timeout.Infinite, Timeout.Infinite);
 		lock (timers) timers[key] = timer;
+		timer.Change(elapseMs, elapseMs);
 		return id;
 	}
 

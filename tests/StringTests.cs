@@ -82,5 +82,15 @@ namespace mswUI.Tests
 			Assert.Equal(0, ((int*)v)[3]);
 			Assert.Equal("b", Str(src)); // the sources are untouched
 		}
+
+		[Fact]
+		public void HandleRangeCopiesBackwardIntoAnOverlappingRange()
+		{
+			// Handles are 4-byte slots, as in the module.
+			var h = (int*)Module1.@new(6 * 4);
+			for (int i = 0; i < 5; i++) h[i] = i;
+			Assert.True(Module1.CopyRangeBackward((HWND__**)h, (HWND__**)(h + 5), (HWND__**)(h + 6)) == (HWND__**)(h + 1));
+			for (int i = 0; i < 5; i++) Assert.Equal(i, h[i + 1]);
+		}
 	}
 }
