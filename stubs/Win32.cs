@@ -262,7 +262,7 @@ internal static unsafe partial class Module1
 	{
 		Win32Window w = GetWindow(hWnd);
 		if (w == null) return 0;
-		long key = ((long)w.Handle << 32) | id;
+		long key = TimerKey(hWnd, id);
 		KillTimer(hWnd, id);
 		Timer timer = null;
 		timer = new Timer(_ =>
@@ -272,14 +272,8 @@ internal static unsafe partial class Module1
 			lock (timers)
 			{
 				if (!timers.TryGetValue(key, out Timer current) || current != timer) return;
-				lock (q)
-				{
-					// WM_TIMER is not queued twice for the same timer, as in Windows.
-					foreach (QueuedMessage m in q)
-					{
-						if (m.Hwnd == w.Handle && m.Message == WM_TIMER && m.WParam == id) return;
-					}
-				}
+				// WM_TIMER is not queued twice for the same timer, as in Windows.
+				lock (q) if (QueuedTick(q, w.Handle, id) != null) return;
 				Enqueue((uint)w.ThreadId, new QueuedMessage { Hwnd = w.Handle, Message = WM_TIMER, WParam = id });
 			}
 		}, null, Timeout.Infinite, Timeout.Infinite);
@@ -290,7 +284,7 @@ internal static unsafe partial class Module1
 
 	internal static int KillTimer(HWND__* hWnd, uint id)
 	{
-		long key = ((long)(int)hWnd << 32) | id;
+		long key = TimerKey(hWnd, id);
 		lock (timers)
 		{
 			if (!timers.TryGetValue(key, out Timer timer)) return 0;
@@ -300,17 +294,28 @@ internal static unsafe partial class Module1
 		LinkedList<QueuedMessage> q = QueueOf(GetWindowThreadProcessId(hWnd, null));
 		lock (q)
 		{
-			for (LinkedListNode<QueuedMessage> n = q.First; n != null; n = n.Next)
-			{
-				if (n.Value.Hwnd == (int)hWnd && n.Value.Message == WM_TIMER && n.Value.WParam == id) { q.Remove(n); break; }
-			}
+			LinkedListNode<QueuedMessage> tick = QueuedTick(q, (int)hWnd, id);
+			if (tick != null) q.Remove(tick);
 		}
 		return 1;
 	}
 
 	internal static bool HasTimer(HWND__* hWnd, uint id)
 	{
-		lock (timers) return timers.ContainsKey(((long)(int)hWnd << 32) | id);
+		lock (timers) return timers.ContainsKey(TimerKey(hWnd, id));
+	}
+
+	// A timer is keyed by its window (high half) and its id (low half).
+	private static long TimerKey(HWND__* hWnd, uint id) => ((long)(int)hWnd << 32) | id;
+
+	// The WM_TIMER queued for a window's timer, if any: at most one is queued at a time.
+	private static LinkedListNode<QueuedMessage> QueuedTick(LinkedList<QueuedMessage> q, int hWnd, uint id)
+	{
+		for (LinkedListNode<QueuedMessage> n = q.First; n != null; n = n.Next)
+		{
+			if (n.Value.Hwnd == hWnd && n.Value.Message == WM_TIMER && n.Value.WParam == id) return n;
+		}
+		return null;
 	}
 
 	internal static int IsWindowEnabled(HWND__* hWnd)
