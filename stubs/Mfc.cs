@@ -30,6 +30,8 @@ internal static unsafe partial class Module1
 	// Dialogs running modally: their data exchange and the result EndDialog sets.
 	private static readonly Dictionary<int, Action<int, int>> afxDataExchange = new Dictionary<int, Action<int, int>>();
 	private static readonly Dictionary<int, int> afxDialogResult = new Dictionary<int, int>();
+	// The modal dialogs' window map: IDOK (which saves the controls first) and IDCANCEL end the dialog.
+	private static AFX_MSGMAP* afxDialogCommandMap;
 	internal static int afxDllAttached, afxRawDllAttached;
 
 	internal static AFX_MSGMAP* AfxMessageMap(params (uint message, AfxMsgHandler handler)[] entries)
@@ -165,12 +167,19 @@ internal static unsafe partial class Module1
 	/// </summary>
 	internal static int DialogDoModal(CDialog* dlg, AFX_MSGMAP* map, Action<int, int> dataExchange, params (int id, string className)[] controls)
 	{
-		HWND__* hDlg = AfxCreateWindow((CWnd*)dlg, AfxMessageMap((0x111u, (d, wParam, lParam) =>
+		lock (afxDialogResult)
 		{
-			if (wParam == 1) UpdateData((CDialog*)d, true);
-			if (wParam == 1 || wParam == 2) EndDialog((CDialog*)d, (int)wParam);
-			return 0;
-		})), "#32770", "", 0u, null, 0);
+			if (afxDialogCommandMap == null)
+			{
+				afxDialogCommandMap = AfxMessageMap((0x111u, (d, wParam, lParam) =>
+				{
+					if (wParam == 1) UpdateData((CDialog*)d, true);
+					if (wParam == 1 || wParam == 2) EndDialog((CDialog*)d, (int)wParam);
+					return 0;
+				}));
+			}
+		}
+		HWND__* hDlg = AfxCreateWindow((CWnd*)dlg, afxDialogCommandMap, "#32770", "", 0u, null, 0);
 		lock (afxDataExchange) afxDataExchange[(int)hDlg] = dataExchange;
 		foreach (var control in controls) CreateWindowW(control.className, "", 0x50000000u, hDlg, control.id, null);
 		AfxMsgHandler init = AfxFindMessageEntry(map, 0x110u);
