@@ -33,6 +33,8 @@ internal static unsafe partial class Module1
 	// The modal dialogs' window map: IDOK (which saves the controls first) and IDCANCEL end the dialog.
 	private static AFX_MSGMAP* afxDialogCommandMap;
 	internal static int afxDllAttached, afxRawDllAttached;
+	// The message AfxWndProc is handling on this thread, for CWnd::Default.
+	[ThreadStatic] private static (uint msg, uint wParam, int lParam) afxLastSentMsg;
 
 	internal static AFX_MSGMAP* AfxMessageMap(params (uint message, AfxMsgHandler handler)[] entries)
 	{
@@ -64,7 +66,11 @@ internal static unsafe partial class Module1
 		}
 		if (msg == 0x82u && obj != 0) *(int*)(obj + 32) = 0;
 		AfxMsgHandler handler = obj != 0 && map != null ? AfxFindMessageEntry(map, msg) : null;
-		return handler != null ? handler(obj, wParam, lParam) : DefWindowProcW((HWND__*)hWnd, msg, wParam, lParam);
+		if (handler == null) return DefWindowProcW((HWND__*)hWnd, msg, wParam, lParam);
+		var previous = afxLastSentMsg;
+		afxLastSentMsg = (msg, wParam, lParam);
+		try { return handler(obj, wParam, lParam); }
+		finally { afxLastSentMsg = previous; }
 	};
 
 	/// <summary>CWnd::CreateEx: a window-table entry whose messages go through the map to the object.</summary>
@@ -233,10 +239,10 @@ internal static unsafe partial class Module1
 
 	internal static void WindowSetTitle(CWnd* wnd, char* text) => SetWindowTextW(*(HWND__**)((byte*)wnd + 32), text);
 
+	/// <summary>CWnd::Default: the message being handled goes to DefWindowProcW.</summary>
 	internal static int WindowGetStyle(CWnd* wnd)
 	{
-		Win32Window w = GetWindow(*(HWND__**)((byte*)wnd + 32));
-		return w == null ? 0 : (int)w.Style;
+		return DefWindowProcW(*(HWND__**)((byte*)wnd + 32), afxLastSentMsg.msg, afxLastSentMsg.wParam, afxLastSentMsg.lParam);
 	}
 
 	internal static void WindowBringToTop(CWnd* wnd)

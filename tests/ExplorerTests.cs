@@ -106,8 +106,9 @@ public unsafe class ExplorerTests : IDisposable
 		(bqe, bnv) = (qe, nv);
 		bny = allowed ? h : null;
 		currentCursor = null;
-		SendMessageW(h, 0x20, (uint)h, 1 | 0x200 << 16);
-		Assert.Equal((wait, qe + nv > 0), (currentCursor != null, ExplorerFrameIsBusy()));
+		int handled = SendMessageW(h, 0x20, (uint)h, 1 | 0x200 << 16);
+		// Not busy, or over the allowed window: default handling sets the normal cursor.
+		Assert.Equal((wait ? 1 : 0, (int)LoadCursorW(null, wait ? 32514 : 32512), qe + nv > 0), (handled, (int)currentCursor, ExplorerFrameIsBusy()));
 		bqe = bnv = 0;
 	}
 
