@@ -4,6 +4,9 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Xunit;
 
+// Mono once failed every Assert.Equal<T> with "Method has zero rva" when the collections started together.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 [Collection("Explorer")]
 public unsafe class AppTests
 {
