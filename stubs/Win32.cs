@@ -161,7 +161,7 @@ internal static unsafe partial class Module1
 		return w.WndProc != null ? w.WndProc(msg, wParam, lParam) : DefWindowProcW((HWND__*)hWnd, msg, wParam, lParam);
 	}
 
-	/// <summary>Default handling: text messages, the cursor and the edit control's selection.</summary>
+	/// <summary>Default handling: text messages, the cursor, mouse activation and the edit control's selection.</summary>
 	internal static int DefWindowProcW(HWND__* hWnd, uint msg, uint wParam, int lParam)
 	{
 		Win32Window w = GetWindow(hWnd);
@@ -174,6 +174,8 @@ internal static unsafe partial class Module1
 			case 0x20: // WM_SETCURSOR: the arrow, the cursor this module's window classes register
 				SetCursor(LoadCursorW(null, 32512));
 				return 0;
+			case 0x21: // WM_MOUSEACTIVATE: MA_ACTIVATE
+				return 1;
 			case 0xB1: // EM_SETSEL: -1 as the end selects to the end of the text
 				w.SelStart = (int)wParam;
 				w.SelEnd = lParam < 0 ? w.Text.Length : lParam;

@@ -125,8 +125,8 @@ public unsafe class ExplorerTests : IDisposable
 		SendActiveItem((ImxItemUI**)item);
 		ec.MenuShown = true;
 		Assert.Equal((0x4242, 0), (*item, IsMenuHidden()));
-		SendMessageW(eh, 0x21, 0, 0);
-		Assert.Equal((1, (int)eh), (IsMenuHidden(), bpu));
+		int activate = SendMessageW(eh, 0x21, 0, 0);
+		Assert.Equal((1, 1, (int)eh), (activate, IsMenuHidden(), bpu));
 		PostRefreshMessage();
 		Assert.True(SpinWait.SpinUntil(() => ec.CompletedBatches == 1, 5000));
 		int* pos = (int*)@new(28);
