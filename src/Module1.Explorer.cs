@@ -14,33 +14,33 @@ using System.Windows.Forms;
 internal static unsafe partial class Module1
 {
 	// Busy counters and the window that stays usable while busy.
-	internal static int bqe, bnv;
-	internal static HWND__* bny;
+	internal static int BusyCount, BusyExceptWindowCount;
+	internal static HWND__* BusyExceptWindow;
 	// Frame window saved on mouse activation.
-	internal static int bpu;
-	private static uint bprMessage;
+	internal static int ActivatedFrameWindow;
+	private static uint broadcastMessage;
 	private static volatile CmxuExplorerFrame* currentFrame;
 	private static AFX_MSGMAP* explorerMessageMap;
 	private static readonly object explorerMapLock = new object();
 
 	/// <summary>The message the module broadcasts to its windows (registered on first use).</summary>
-	internal static uint bpr => bprMessage != 0 ? bprMessage : bprMessage = RegisterWindowMessageW(nameof(bpr));
+	internal static uint BroadcastMessage => broadcastMessage != 0 ? broadcastMessage : broadcastMessage = RegisterWindowMessageW(nameof(BroadcastMessage));
 
-	internal static HWND__* edq()
+	internal static HWND__* GetExplorerFrameHwnd()
 	{
 		CmxuExplorerFrame* frame = currentFrame;
 		return frame == null ? null : (HWND__*)*(int*)((byte*)frame + 32);
 	}
 
-	internal static CmxuExplorerFrame* edr() => currentFrame;
+	internal static CmxuExplorerFrame* GetCurrentExplorerFrame() => currentFrame;
 
-	internal static ExplorerControl eed(CmxuExplorerFrame* frame)
+	internal static ExplorerControl GetExplorerControl(CmxuExplorerFrame* frame)
 	{
 		int handle = frame == null ? 0 : *(int*)((byte*)frame + 600);
 		return handle == 0 ? null : (ExplorerControl)GCHandle.FromIntPtr(new IntPtr(handle)).Target;
 	}
 
-	internal static AFX_MSGMAP* ece()
+	internal static AFX_MSGMAP* GetExplorerThisMessageMap()
 	{
 		lock (explorerMapLock)
 		{
@@ -68,7 +68,7 @@ internal static unsafe partial class Module1
 	internal static int ExplorerFrameOnPretranslate(CmxuExplorerFrame* frame, uint wParam, int lParam)
 	{
 		byte* info = (byte*)lParam;
-		info[8] = (byte)(egc(frame, (tagMSG*)*(int*)info, false) ? 1 : 0);
+		info[8] = (byte)(PretranslateExplorerMessage(frame, (tagMSG*)*(int*)info, false) ? 1 : 0);
 		SetEvent((void*)*(int*)(info + 4));
 		if (InterlockedDecrement((int*)(info + 12)) == 0)
 		{
@@ -79,29 +79,29 @@ internal static unsafe partial class Module1
 	}
 
 	// Layout step 1: the visible pinned views are docked in list order.
-	internal static void ehs(CmxuExplorerFrame* frame)
+	internal static void DockPinnedViews(CmxuExplorerFrame* frame)
 	{
 		int dock = 0;
-		foreach (ViewInfo view in eed(frame).Views)
+		foreach (ViewInfo view in GetExplorerControl(frame).Views)
 		{
 			view.DockIndex = view.Visible && view.Pinned ? dock++ : -1;
 		}
 	}
 
 	// Layout step 2: the visible auto-hidden views get tabs in list order.
-	internal static void eht(CmxuExplorerFrame* frame)
+	internal static void TabAutoHiddenViews(CmxuExplorerFrame* frame)
 	{
 		int tab = 0;
-		foreach (ViewInfo view in eed(frame).Views)
+		foreach (ViewInfo view in GetExplorerControl(frame).Views)
 		{
 			view.TabIndex = view.Visible && !view.Pinned ? tab++ : -1;
 		}
 	}
 
 	// Layout step 3: a visible view shows a close button when panes may close and the view allows it.
-	internal static void ehm(CmxuExplorerFrame* frame)
+	internal static void ShowCloseButtons(CmxuExplorerFrame* frame)
 	{
-		ExplorerControl control = eed(frame);
+		ExplorerControl control = GetExplorerControl(frame);
 		foreach (ViewInfo view in control.Views)
 		{
 			view.CloseButton = view.Visible && control.CanClosePanes && view.CanClose;
@@ -109,29 +109,29 @@ internal static unsafe partial class Module1
 	}
 
 	// The user closed a view in the control.
-	internal static void ehe(CmxuExplorerFrame* frame, ViewInfo view)
+	internal static void OnViewClosed(CmxuExplorerFrame* frame, ViewInfo view)
 	{
-		eed(frame).HideView(view);
+		GetExplorerControl(frame).HideView(view);
 		ExplorerFrameRefreshLayout(frame);
 	}
 
 	// The user activated a view in the control: it becomes the active one and is shown.
-	internal static void ehj(CmxuExplorerFrame* frame, ViewInfo view)
+	internal static void OnViewActivated(CmxuExplorerFrame* frame, ViewInfo view)
 	{
-		ExplorerControl control = eed(frame);
+		ExplorerControl control = GetExplorerControl(frame);
 		control.ActiveView = view;
 		view.Visible = true;
 		ExplorerFrameRefreshLayout(frame);
 	}
 
 	// A tool was selected: its command goes to the frame window.
-	internal static void cxx(int hWnd, ToolInfo tool)
+	internal static void SelectTool(int hWnd, ToolInfo tool)
 	{
 		SendMessageW((HWND__*)hWnd, 0x111u, (uint)tool.CommandId & 0xFFFFu, 0);
 	}
 
 	// Item query: the active item goes to the ImxItemUI* slot at lParam.
-	internal static bool cnk(int obj, int lParam)
+	internal static bool QueryActiveItem(int obj, int lParam)
 	{
 		if (lParam != 0)
 		{
@@ -141,7 +141,7 @@ internal static unsafe partial class Module1
 	}
 
 	// Whether the frame is up: created, shown and its window alive.
-	internal static bool efg(CmxuExplorerFrame* frame)
+	internal static bool IsExplorerFrameUp(CmxuExplorerFrame* frame)
 	{
 		return *(int*)((byte*)frame + 528) != 0 && *((byte*)frame + 827) != 0 && GetWindow((HWND__*)*(int*)((byte*)frame + 32)) != null;
 	}
@@ -150,7 +150,7 @@ internal static unsafe partial class Module1
 	/// Core pre-translation: a key press (WM_KEYDOWN, or WM_SYSKEYDOWN with Alt) aimed at the frame
 	/// or one of its child windows that is a tool's shortcut selects the tool and is handled.
 	/// </summary>
-	internal static bool egc(CmxuExplorerFrame* frame, tagMSG* msg, bool onlyThisThread)
+	internal static bool PretranslateExplorerMessage(CmxuExplorerFrame* frame, tagMSG* msg, bool onlyThisThread)
 	{
 		if (frame == null)
 		{
@@ -173,11 +173,11 @@ internal static unsafe partial class Module1
 			return false;
 		}
 		Keys key = (Keys)(*(int*)((byte*)msg + 8) & 0xFFFF) | (message == 260u ? Keys.Alt : Keys.None);
-		foreach (ToolInfo tool in eed(frame).Tools)
+		foreach (ToolInfo tool in GetExplorerControl(frame).Tools)
 		{
 			if (tool.Shortcut == key)
 			{
-				cxx(frameWnd, tool);
+				SelectTool(frameWnd, tool);
 				return true;
 			}
 		}
@@ -185,7 +185,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>Delegate-map sink of the control's message filter: pre-translates on the thread's frame.</summary>
-	internal static void eui(CmxuExplorerThread* thread, object mgr, MessageHandler handler)
+	internal static void OnExplorerThreadFilterMsg(CmxuExplorerThread* thread, object mgr, MessageHandler handler)
 	{
 		CmxuExplorerFrame* frame = AsExplorerFrame((CWnd*)*(int*)((byte*)thread + 28));
 		if (frame == null)
@@ -222,7 +222,7 @@ internal static unsafe partial class Module1
 		CmxuExplorerFrame* frame = (CmxuExplorerFrame*)@new((uint)sizeof(CmxuExplorerFrame));
 		var control = new ExplorerControl();
 		*(int*)((byte*)frame + 600) = (int)GCHandle.ToIntPtr(GCHandle.Alloc(control));
-		AfxCreateWindow((CWnd*)frame, ece(), "CmxuExplorerFrame", "Explorer", 0x10CF0000u, null, 0);
+		AfxCreateWindow((CWnd*)frame, GetExplorerThisMessageMap(), "CmxuExplorerFrame", "Explorer", 0x10CF0000u, null, 0);
 		*(int*)((byte*)frame + 528) = 1;
 		*((byte*)frame + 827) = 1;
 		*(int*)((byte*)thread + 28) = (int)frame;
@@ -249,7 +249,7 @@ internal static unsafe partial class Module1
 		var map = (msclr.delegate_map.@internal.fn*)*(int*)((byte*)thread + 96);
 		GCHandle proxyHandle = GCHandle.FromIntPtr(new IntPtr(*(int*)((byte*)map + 4)));
 		var proxy = (CmxuExplorerThread.delegate_proxy_type)proxyHandle.Target;
-		eed(frame).FilterMessage -= proxy.OnFilterMsg;
+		GetExplorerControl(frame).FilterMessage -= proxy.OnFilterMsg;
 		proxy.detach();
 		proxyHandle.Free();
 		delete(map);

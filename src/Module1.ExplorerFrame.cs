@@ -13,9 +13,9 @@ internal static unsafe partial class Module1
 	/// </summary>
 	internal static int ExplorerFrameOnSetCursor(CmxuExplorerFrame* frame, CWnd* window, uint hitTest, uint message)
 	{
-		if (bqe <= 0)
+		if (BusyCount <= 0)
 		{
-			if (bnv <= 0 || new IntPtr(*(int*)((byte*)frame + 32)) == (IntPtr)bny)
+			if (BusyExceptWindowCount <= 0 || new IntPtr(*(int*)((byte*)frame + 32)) == (IntPtr)BusyExceptWindow)
 			{
 				return WindowGetStyle((CWnd*)frame);
 			}
@@ -26,7 +26,7 @@ internal static unsafe partial class Module1
 
 	internal static int ExplorerFrameOnItemQuery(CmxuExplorerFrame* frame, uint wParam, int lParam)
 	{
-		return cnk(*(int*)((byte*)frame + 340), lParam) ? 1 : 0;
+		return QueryActiveItem(*(int*)((byte*)frame + 340), lParam) ? 1 : 0;
 	}
 
 	/// <summary>
@@ -41,12 +41,12 @@ internal static unsafe partial class Module1
 
 	internal static int ExplorerFrameQueryState(CmxuExplorerFrame* frame)
 	{
-		return efg(frame) ? 1 : 0;
+		return IsExplorerFrameUp(frame) ? 1 : 0;
 	}
 
 	internal static bool ExplorerFrameIsBusy()
 	{
-		return bqe > 0 || bnv > 0;
+		return BusyCount > 0 || BusyExceptWindowCount > 0;
 	}
 
 	internal static void ExplorerFrameOnIgnoredEvent(CmxuExplorerFrame* frame, object sender, EventArgs args)
@@ -60,7 +60,7 @@ internal static unsafe partial class Module1
 	internal static void ExplorerFrameOnToolSelected(CmxuExplorerFrame* frame, object sender, EventArgs args)
 	{
 		ToolInfo tool = (ToolInfo)sender;
-		cxx(*(int*)((byte*)frame + 32), tool);
+		SelectTool(*(int*)((byte*)frame + 32), tool);
 	}
 
 	internal static void ExplorerFrameBringToTop(CmxuExplorerFrame* frame)
@@ -71,7 +71,7 @@ internal static unsafe partial class Module1
 
 	internal static void ExplorerFrameOnViewEvent(CmxuExplorerFrame* frame, object sender, EventArgsWithView args)
 	{
-		ehe(frame, args.View);
+		OnViewClosed(frame, args.View);
 	}
 
 	internal static void ExplorerFrameOnLayoutChanged(CmxuExplorerFrame* frame, object sender, EventArgs args)
@@ -81,7 +81,7 @@ internal static unsafe partial class Module1
 
 	internal static void ExplorerFrameOnViewEventForward(CmxuExplorerFrame* frame, object sender, EventArgsWithView args)
 	{
-		ehj(frame, args.View);
+		OnViewActivated(frame, args.View);
 	}
 
 	/// <summary>
@@ -91,11 +91,11 @@ internal static unsafe partial class Module1
 	{
 		if (*(int*)((byte*)frame + 528) != 0 && *((byte*)frame + 827) != 0)
 		{
-			eed(frame).BeginChanges(BeginChangeType.Layout);
-			ehs(frame);
-			eht(frame);
-			ehm(frame);
-			eed(frame).EndChanges(BeginChangeType.Layout);
+			GetExplorerControl(frame).BeginChanges(BeginChangeType.Layout);
+			DockPinnedViews(frame);
+			TabAutoHiddenViews(frame);
+			ShowCloseButtons(frame);
+			GetExplorerControl(frame).EndChanges(BeginChangeType.Layout);
 		}
 	}
 
@@ -106,13 +106,13 @@ internal static unsafe partial class Module1
 
 	internal static int ExplorerFrameSetCanClosePanes(int canClose)
 	{
-		HWND__* handle = edq();
+		HWND__* handle = GetExplorerFrameHwnd();
 		if (GetWindowThreadProcessId(handle, null) == GetCurrentThreadId())
 		{
 			CmxuExplorerFrame* frame = (CmxuExplorerFrame*)GetWindowFromHandle(handle);
 			if (frame != null)
 			{
-				eed(frame).CanClosePanes = canClose != 0;
+				GetExplorerControl(frame).CanClosePanes = canClose != 0;
 				return HResultOk;
 			}
 		}
@@ -122,10 +122,10 @@ internal static unsafe partial class Module1
 	internal static int ExplorerFrameHideView(NiimGuid* itemID, _mxViewID viewID)
 	{
 		ViewInfo view = null;
-		CmxuExplorerFrame* frame = edr();
-		if (frame != null && eed(frame).FindView(ToNETmxViewID(viewID), out view))
+		CmxuExplorerFrame* frame = GetCurrentExplorerFrame();
+		if (frame != null && GetExplorerControl(frame).FindView(ToNETmxViewID(viewID), out view))
 		{
-			eed(frame).HideView(view);
+			GetExplorerControl(frame).HideView(view);
 		}
 		return HResultOk;
 	}
@@ -133,16 +133,16 @@ internal static unsafe partial class Module1
 	internal static int ExplorerFramePinView(NiimGuid* itemID, _mxViewID viewID, int pin)
 	{
 		ViewInfo view = null;
-		CmxuExplorerFrame* frame = edr();
-		if (frame != null && eed(frame).FindView(ToNETmxViewID(viewID), out view))
+		CmxuExplorerFrame* frame = GetCurrentExplorerFrame();
+		if (frame != null && GetExplorerControl(frame).FindView(ToNETmxViewID(viewID), out view))
 		{
 			if (pin != 0)
 			{
-				eed(frame).PinView(view);
+				GetExplorerControl(frame).PinView(view);
 			}
 			else
 			{
-				eed(frame).AutoHideView(view);
+				GetExplorerControl(frame).AutoHideView(view);
 			}
 		}
 		return HResultOk;
@@ -150,7 +150,7 @@ internal static unsafe partial class Module1
 
 	internal static int ExplorerFrameShowToolTip(int show, int x, int y, char* title, char* text, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031 type, HICON__* icon)
 	{
-		CmxuExplorerFrame* frame = edr();
+		CmxuExplorerFrame* frame = GetCurrentExplorerFrame();
 		if (frame != null)
 		{
 			if (show != 0)
@@ -159,13 +159,13 @@ internal static unsafe partial class Module1
 				if (type == __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031.mxImageType_Icon)
 				{
 					IntPtr iconHandle = new IntPtr((void*)icon);
-					imageIndex = SharedImageList.AddIcon(eed(frame).ImageList, iconHandle);
+					imageIndex = SharedImageList.AddIcon(GetExplorerControl(frame).ImageList, iconHandle);
 				}
-				eed(frame).ShowToolTip(x, y, ToNETString(title), ToNETString(text), ImageTypeConvert(type), imageIndex);
+				GetExplorerControl(frame).ShowToolTip(x, y, ToNETString(title), ToNETString(text), ImageTypeConvert(type), imageIndex);
 			}
 			else
 			{
-				eed(frame).HideToolTip();
+				GetExplorerControl(frame).HideToolTip();
 			}
 		}
 		return HResultOk;
@@ -174,14 +174,14 @@ internal static unsafe partial class Module1
 	internal static int ExplorerFrameSetViewOptions(_mxViewID viewID, int canClose, int canFloat, int canPin)
 	{
 		ViewInfo view = null;
-		CmxuExplorerFrame* frame = edr();
+		CmxuExplorerFrame* frame = GetCurrentExplorerFrame();
 		if (frame != null)
 		{
-			if (!eed(frame).FindView(ToNETmxViewID(viewID), out view))
+			if (!GetExplorerControl(frame).FindView(ToNETmxViewID(viewID), out view))
 			{
 				return HResultFailed;
 			}
-			eed(frame).UpdateViewOptions(view, canClose != 0, canFloat != 0, canPin != 0);
+			GetExplorerControl(frame).UpdateViewOptions(view, canClose != 0, canFloat != 0, canPin != 0);
 			return HResultOk;
 		}
 		return HResultFailed;

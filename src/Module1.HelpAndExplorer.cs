@@ -748,12 +748,12 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetExplorerMessageMap(CmxuExplorerFrame* _This)
 	{
-		return ece();
+		return GetExplorerThisMessageMap();
 	}
 
 	internal unsafe static void PostRefreshMessage()
 	{
-		HWND__* ptr = (HWND__*)edq();
+		HWND__* ptr = (HWND__*)GetExplorerFrameHwnd();
 		if (ptr != null)
 		{
 			PostMessageW(ptr, 1134u, 0u, 0);
@@ -762,7 +762,7 @@ internal partial class Module1
 
 	internal unsafe static void SendActiveItem(ImxItemUI** activeItem)
 	{
-		HWND__* ptr = (HWND__*)edq();
+		HWND__* ptr = (HWND__*)GetExplorerFrameHwnd();
 		if (ptr != null)
 		{
 			SendMessageW(ptr, 1130u, 0u, (int)activeItem);
@@ -795,20 +795,20 @@ internal partial class Module1
 	{
 		if (GetWindowThreadProcessId(wnd, null) == GetCurrentThreadId())
 		{
-			SendMessageW(wnd, bpr, (uint)lParam, 0);
+			SendMessageW(wnd, BroadcastMessage, (uint)lParam, 0);
 		}
 		else
 		{
-			PostMessageW(wnd, bpr, (uint)lParam, 0);
+			PostMessageW(wnd, BroadcastMessage, (uint)lParam, 0);
 		}
 		return 1;
 	}
 
 	internal unsafe static int OnSysMenuCommand(CmxuExplorerFrame* _This, CWnd* pDesktopWnd, uint nHitTest, uint message)
 	{
-		bpu = *(int*)((byte*)_This + 32);
+		ActivatedFrameWindow = *(int*)((byte*)_This + 32);
 		int result = WindowGetStyle((CWnd*)_This);
-		eed(_This).CloseMenus();
+		GetExplorerControl(_This).CloseMenus();
 		return result;
 	}
 
@@ -830,7 +830,7 @@ internal partial class Module1
 
 	internal unsafe static int IsMenuHidden()
 	{
-		HWND__* hWnd = (HWND__*)edq();
+		HWND__* hWnd = (HWND__*)GetExplorerFrameHwnd();
 		if (hWnd == null)
 		{
 			return -2147467259;
@@ -840,7 +840,7 @@ internal partial class Module1
 
 	internal unsafe static int IsMenuShownStatus(CmxuExplorerFrame* _This, uint nChar, int nRepCtn)
 	{
-		return eed(_This).IsMenuShown() ? 1 : 0;
+		return GetExplorerControl(_This).IsMenuShown() ? 1 : 0;
 	}
 
 	internal unsafe static int OnPrepareDc(CmxuExplorerFrame* _This, CDC* pDC)
@@ -852,10 +852,10 @@ internal partial class Module1
 	internal unsafe static bool PretranslateMessage(tagMSG* msg)
 	{
 		CmxuExplorerFrame.PretranslateMsgInfo* ptr = (CmxuExplorerFrame.PretranslateMsgInfo*)null;
-		HWND__* hWnd = (HWND__*)edq();
+		HWND__* hWnd = (HWND__*)GetExplorerFrameHwnd();
 		if (hWnd == null)
 		{
-			return egc(null, msg, false);
+			return PretranslateExplorerMessage(null, msg, false);
 		}
 		if (GetWindowThreadProcessId(hWnd, null) != GetCurrentThreadId())
 		{
@@ -886,13 +886,13 @@ internal partial class Module1
 		}
 		CWnd* ptr4 = GetWindowFromHandle(hWnd);
 		bool result;
-		if (eed((CmxuExplorerFrame*)ptr4) != null && eed((CmxuExplorerFrame*)ptr4).IsMenuShown())
+		if (GetExplorerControl((CmxuExplorerFrame*)ptr4) != null && GetExplorerControl((CmxuExplorerFrame*)ptr4).IsMenuShown())
 		{
 			result = false;
 		}
 		else
 		{
-			result = egc((CmxuExplorerFrame*)ptr4, msg, false);
+			result = PretranslateExplorerMessage((CmxuExplorerFrame*)ptr4, msg, false);
 		}
 		return result;
 	}
@@ -900,11 +900,11 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool PretranslateMessageFiltered(CmxuExplorerFrame* _This, tagMSG* msg, [MarshalAs(UnmanagedType.U1)] bool onlyThisThread)
 	{
-		if (eed(_This) != null && eed(_This).IsMenuShown())
+		if (GetExplorerControl(_This) != null && GetExplorerControl(_This).IsMenuShown())
 		{
 			return false;
 		}
-		return egc(_This, msg, onlyThisThread);
+		return PretranslateExplorerMessage(_This, msg, onlyThisThread);
 	}
 
 	internal unsafe static void OnWindowPosChanging(CmxuExplorerFrame* _This, tagWINDOWPOS* lpwndpos)

@@ -19,8 +19,8 @@ public unsafe class ExplorerTests : IDisposable
 	public ExplorerTests()
 	{
 		f = CreateExplorerFrame(t);
-		h = edq();
-		c = eed(f);
+		h = GetExplorerFrameHwnd();
+		c = GetExplorerControl(f);
 		Win32Window w = GetWindow(h);
 		var proc = w.WndProc;
 		w.WndProc = (m, wp, lp) => { if (m == 0x111) cmds.Add(wp); return proc(m, wp, lp); };
@@ -101,24 +101,24 @@ public unsafe class ExplorerTests : IDisposable
 	}
 
 	[Theory, InlineData(1, 0, true, true), InlineData(0, 1, false, true), InlineData(0, 1, true, false), InlineData(0, 0, false, false)]
-	public void BusyCursor(int qe, int nv, bool allowed, bool wait)
+	public void BusyCursor(int busy, int busyExceptWindow, bool allowed, bool wait)
 	{
-		(bqe, bnv) = (qe, nv);
-		bny = allowed ? h : null;
+		(BusyCount, BusyExceptWindowCount) = (busy, busyExceptWindow);
+		BusyExceptWindow = allowed ? h : null;
 		currentCursor = null;
 		int handled = SendMessageW(h, 0x20, (uint)h, 1 | 0x200 << 16);
 		// Not busy, or over the allowed window: default handling sets the normal cursor.
-		Assert.Equal((wait ? 1 : 0, (int)LoadCursorW(null, wait ? 32514 : 32512), qe + nv > 0), (handled, (int)currentCursor, ExplorerFrameIsBusy()));
-		bqe = bnv = 0;
+		Assert.Equal((wait ? 1 : 0, (int)LoadCursorW(null, wait ? 32514 : 32512), busy + busyExceptWindow > 0), (handled, (int)currentCursor, ExplorerFrameIsBusy()));
+		BusyCount = BusyExceptWindowCount = 0;
 	}
 
 	[Fact]
 	public void MessagesFromOtherThread()
 	{
 		var et = StartExplorerThread();
-		var ef = edr();
-		var ec = eed(ef);
-		var eh = edq();
+		var ef = GetCurrentExplorerFrame();
+		var ec = GetExplorerControl(ef);
+		var eh = GetExplorerFrameHwnd();
 		ec.Tools.Add(new ToolInfo { CommandId = 9, Shortcut = Keys.F5 });
 		*(int*)((byte*)ef + 340) = 0x4242;
 		int* item = (int*)@new(8);
@@ -126,7 +126,7 @@ public unsafe class ExplorerTests : IDisposable
 		ec.MenuShown = true;
 		Assert.Equal((0x4242, 0), (*item, IsMenuHidden()));
 		int activate = SendMessageW(eh, 0x21, 0, 0);
-		Assert.Equal((1, 1, (int)eh), (activate, IsMenuHidden(), bpu));
+		Assert.Equal((1, 1, (int)eh), (activate, IsMenuHidden(), ActivatedFrameWindow));
 		PostRefreshMessage();
 		Assert.True(SpinWait.SpinUntil(() => ec.CompletedBatches == 1, 5000));
 		int* pos = (int*)@new(28);
@@ -136,14 +136,14 @@ public unsafe class ExplorerTests : IDisposable
 		Assert.True(PretranslateMessage(Key(eh, 256, Keys.F5)));
 		Assert.False(PretranslateMessage(Key(eh, 256, Keys.F6)));
 		Assert.Equal(0, StopExplorerThread(et));
-		Assert.True(edq() == null);
+		Assert.True(GetExplorerFrameHwnd() == null);
 	}
 
 	[Fact]
 	public void EnumWindowSendOrPost()
 	{
 		var got = new List<uint>();
-		HWND__* w = CreateWindowW("W", "", 0, null, 0, (m, wp, lp) => { if (m == bpr) got.Add(wp); return 0; });
+		HWND__* w = CreateWindowW("W", "", 0, null, 0, (m, wp, lp) => { if (m == BroadcastMessage) got.Add(wp); return 0; });
 		EnumWindowPostMessage(w, 3);
 		Run(() => EnumWindowPostMessage(w, 4));
 		Assert.Equal(new[] { 3u }, got);

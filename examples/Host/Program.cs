@@ -35,7 +35,7 @@ internal static unsafe class Program
 		Module1.DestroyWindow(*(HWND__**)((byte*)splash + 32));
 
 		CmxuExplorerThread* explorer = Module1.StartExplorerThread();
-		ExplorerControl control = Module1.eed(Module1.edr());
+		ExplorerControl control = Module1.GetExplorerControl(Module1.GetCurrentExplorerFrame());
 		_mxViewID data = new _mxViewID { Id = Guid.NewGuid() }, graph = new _mxViewID { Id = Guid.NewGuid() };
 		control.AddView(Module1.ToNETmxViewID(data), "Data");
 		control.AddView(Module1.ToNETmxViewID(graph), "Graph");

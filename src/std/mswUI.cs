@@ -141,7 +141,7 @@ internal struct CmxuExplorerThread
 			{
 				throw new ArgumentNullException("Delegate call failed: Native sink was not attached or has already detached from the managed proxy (m_p_native_target == NULL). Hint: see if native sink was destructed or not constructed properly");
 			}
-			Module1.eui(nativeTarget, pMgrObj, handler);
+			Module1.OnExplorerThreadFilterMsg(nativeTarget, pMgrObj, handler);
 		}
 	}
 }
