@@ -1,6 +1,6 @@
 /*
  * The module's own container pieces: the view cache's HelpInfo copy constructor, the item
- * command destructor, and the obfuscated ++ steps of the notify trees' const_iterators.
+ * command destructor, and the ++ steps of the notify trees' const_iterators.
  */
 internal static unsafe partial class Module1
 {
@@ -35,21 +35,15 @@ internal static unsafe partial class Module1
 		}
 	}
 
-	// NotifyTree::const_iterator ++ (HandleTree nodes, _Isnil @69), used by AdvanceIterator.
-	internal static void dwd(std.NotifyTree.const_iterator* it)
+	// NotifyTree::const_iterator ++ (HandleTree nodes, _Isnil @69), used by AdvanceIterator and NextConstIterator.
+	internal static void IncrementNotifyTreeIterator(std.NotifyTree.const_iterator* it)
 	{
 		StepTreeIterator(it, 69, true);
 	}
 
-	// NotifyList::const_iterator ++ (HandleTreeNode nodes, _Isnil @73), used by NextIterator.
-	internal static void dwr(std.NotifyList.const_iterator* it)
+	// NotifyList::const_iterator ++ (HandleTreeNode nodes, _Isnil @73), used by NextIterator and NormalizeConstIterator.
+	internal static void IncrementNotifyListIterator(std.NotifyList.const_iterator* it)
 	{
 		StepTreeIterator(it, 73, true);
-	}
-
-	// NotifyTree::const_iterator ++, used by NextConstIterator.
-	internal static void dws(std.NotifyTree.const_iterator* it)
-	{
-		StepTreeIterator(it, 69, true);
 	}
 }

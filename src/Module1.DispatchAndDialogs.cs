@@ -233,7 +233,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>Shows the text of the string resource in the patents dialog's control (CString::LoadString).</summary>
-	internal static void eva(CmxuPatentsDlg* dlg, int resourceId)
+	internal static void ShowPatentsText(CmxuPatentsDlg* dlg, int resourceId)
 	{
 		for (int size = 256; ; size *= 2)
 		{

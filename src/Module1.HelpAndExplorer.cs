@@ -24,7 +24,7 @@ internal partial class Module1
 
 	internal unsafe static std.NotifyTree.const_iterator* AdvanceIterator(std.NotifyTree.const_iterator* _This)
 	{
-		dwd(_This);
+		IncrementNotifyTreeIterator(_This);
 		return _This;
 	}
 
@@ -122,13 +122,13 @@ internal partial class Module1
 
 	internal unsafe static std.NotifyList.const_iterator* NextIterator(std.NotifyList.const_iterator* _This)
 	{
-		dwr(_This);
+		IncrementNotifyListIterator(_This);
 		return _This;
 	}
 
 	internal unsafe static std.NotifyTree.const_iterator* NextConstIterator(std.NotifyTree.const_iterator* _This)
 	{
-		dws(_This);
+		IncrementNotifyTreeIterator(_This);
 		return _This;
 	}
 
@@ -196,7 +196,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetItemHelpMessageMap(CmxuItemHelpBase* _This)
 	{
-		return dxp();
+		return GetItemHelpBaseThisMessageMap();
 	}
 
 	internal unsafe static int OnEraseBackground(CmxuItemHelpBase* _This, CDC* pDC)
@@ -229,7 +229,7 @@ internal partial class Module1
 
 	internal unsafe static void OnDestroyFloatingHelp(CmxuItemHelpFloatingFrame* _This)
 	{
-		dxy((CmxuItemHelpBase*)_This);
+		ReleaseHelpHtmlView((CmxuItemHelpBase*)_This);
 	}
 
 	internal unsafe static void OnActivateFloatingHelp(CmxuItemHelpFloatingFrame* _This, int bActive, uint dwThreadID)
@@ -239,7 +239,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetPaneMessageMap(CmxuItemHelpPane* _This)
 	{
-		return dym();
+		return GetItemHelpPaneThisMessageMap();
 	}
 
 	internal unsafe static void OnNotifyPane(CmxuItemHelpPane* _This, tagNMHDR* pNMHDR, int* pResult)
@@ -249,7 +249,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetWndMessageMap(CmxuItemHelpWnd* _This)
 	{
-		return dyy();
+		return GetItemHelpWndThisMessageMap();
 	}
 
 	internal unsafe static CmxuHelpInfo* CopyHelpInfo(CmxuHelpInfo* _This, CmxuHelpInfo* _Right)
@@ -284,18 +284,18 @@ internal partial class Module1
 			*(int*)((byte*)_This + 344) = *(int*)((byte*)_This + 344) + -1;
 			if (*(int*)((byte*)_This + 344) == 0)
 			{
-				dzv(_This);
-				dzw(_This);
-				dzm(_This);
+				ShowActiveHelp(_This);
+				ShowFloatingHelp(_This);
+				LayoutHelpPanes(_This);
 			}
 		}
 	}
 
-	internal unsafe static void UpdateHelpForItem(CmxuItemHelpWnd* _This, en* item)
+	internal unsafe static void UpdateHelpForItem(CmxuItemHelpWnd* _This, ItemHolder* item)
 	{
-		if (!cve((en*)((byte*)_This + 120), *(int*)item))
+		if (!IsCurrentItem((ItemHolder*)((byte*)_This + 120), *(int*)item))
 		{
-			eal((CmxuHelpInfo*)((byte*)_This + 140));
+			ClearHelpInfo((CmxuHelpInfo*)((byte*)_This + 140));
 		}
 	}
 
@@ -353,7 +353,7 @@ internal partial class Module1
 	internal unsafe static void OnSizeHelpWnd(CmxuItemHelpWnd* _This, uint nType, int cx, int cy)
 	{
 		WindowGetStyle((CWnd*)_This);
-		dzm(_This);
+		LayoutHelpPanes(_This);
 	}
 
 	internal unsafe static int OnEraseHelpBackground(CmxuItemHelpWnd* _This, CDC* pDC)
@@ -400,10 +400,10 @@ internal partial class Module1
 					*((byte*)_This + 112) = 0;
 				}
 			}
-			dyv(num, *((byte*)_This + 112) != 0, true);
+			ShowPaneWindow(num, *((byte*)_This + 112) != 0, true);
 			byte b7 = (byte)((*((byte*)_This + 96) == 0) ? 1u : 0u);
 			byte b8 = b7;
-			dyv(*(int*)((byte*)_This + 88), b8 != 0, true);
+			ShowPaneWindow(*(int*)((byte*)_This + 88), b8 != 0, true);
 			byte b9 = *((byte*)_This + 96);
 			if (b9 == 0 && *((byte*)_This + 112) == 0)
 			{
@@ -693,13 +693,13 @@ internal partial class Module1
 
 	internal unsafe static CniInStream* ReadLongStream(CniInStream* _This, int* piStart)
 	{
-		est(*(int*)((byte*)_This + 4), (CniStreamBase.ByteOrder)(*(int*)((byte*)_This + 24)), piStart);
+		ReadStreamInt32(*(int*)((byte*)_This + 4), (CniStreamBase.ByteOrder)(*(int*)((byte*)_This + 24)), piStart);
 		return _This;
 	}
 
 	internal unsafe static CniInStream* ReadStreamValue(CniInStream* _This, int* piEnd)
 	{
-		esu(*(int*)((byte*)_This + 4), (CniStreamBase.ByteOrder)(*(int*)((byte*)_This + 24)), piEnd);
+		ReadStreamInt32(*(int*)((byte*)_This + 4), (CniStreamBase.ByteOrder)(*(int*)((byte*)_This + 24)), piEnd);
 		return _This;
 	}
 

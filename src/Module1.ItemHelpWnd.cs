@@ -26,12 +26,12 @@ internal static unsafe partial class Module1
 		}
 		*(int*)((byte*)w + 116) = (int)s;
 		*(double*)((byte*)w + 128) = 0.5;
-		dzm(w);
+		LayoutHelpPanes(w);
 		return w;
 	}
 
 	// CmxuItemHelpBase's message map.
-	internal static AFX_MSGMAP* dxp()
+	internal static AFX_MSGMAP* GetItemHelpBaseThisMessageMap()
 	{
 		return itemHelpMap != null ? itemHelpMap : itemHelpMap = AfxMessageMap(
 			(0x14u, (wnd, wParam, lParam) => OnEraseBackground((CmxuItemHelpBase*)wnd, CreateDcObject((HDC__*)wParam))),
@@ -54,7 +54,7 @@ internal static unsafe partial class Module1
 	}
 
 	// CmxuItemHelpPane's message map: a notification from the pane selects it.
-	internal static AFX_MSGMAP* dym()
+	internal static AFX_MSGMAP* GetItemHelpPaneThisMessageMap()
 	{
 		return itemHelpPaneMap != null ? itemHelpPaneMap : itemHelpPaneMap = AfxMessageMap((0x4Eu, (wnd, wParam, lParam) =>
 		{
@@ -65,7 +65,7 @@ internal static unsafe partial class Module1
 	}
 
 	// CmxuItemHelpWnd's message map.
-	internal static AFX_MSGMAP* dyy()
+	internal static AFX_MSGMAP* GetItemHelpWndThisMessageMap()
 	{
 		return itemHelpWndMap != null ? itemHelpWndMap : itemHelpWndMap = AfxMessageMap(
 			(0x05u, (wnd, wParam, lParam) =>
@@ -82,7 +82,7 @@ internal static unsafe partial class Module1
 	}
 
 	// CmxuItemHelpBase::OnDestroy: releases the HTML view the window holds.
-	internal static void dxy(CmxuItemHelpBase* wnd)
+	internal static void ReleaseHelpHtmlView(CmxuItemHelpBase* wnd)
 	{
 		void* view = (void*)*(int*)((byte*)wnd + 88);
 		*(int*)((byte*)wnd + 88) = 0;
@@ -90,13 +90,13 @@ internal static unsafe partial class Module1
 	}
 
 	// Deferred update, first step: the first pane shows the active help.
-	internal static void dzv(CmxuItemHelpWnd* w)
+	internal static void ShowActiveHelp(CmxuItemHelpWnd* w)
 	{
 		ShowPaneHelp(*(int*)((byte*)w + 88), GetActiveHelpInfo((CmxuHelpInfo*)((byte*)w + 140)));
 	}
 
 	// Deferred update, second step: the second pane shows the floating help.
-	internal static void dzw(CmxuItemHelpWnd* w)
+	internal static void ShowFloatingHelp(CmxuItemHelpWnd* w)
 	{
 		ShowPaneHelp(*(int*)((byte*)w + 104), GetFloatingHelpInfo((CmxuHelpInfo*)((byte*)w + 140)));
 	}
@@ -108,7 +108,7 @@ internal static unsafe partial class Module1
 
 	// Layout: a selected pane (+96 first, +112 second) keeps its 27-pixel caption, otherwise the
 	// panes share the splitter at its ratio. Nothing to lay out before the splitter exists.
-	internal static void dzm(CmxuItemHelpWnd* w)
+	internal static void LayoutHelpPanes(CmxuItemHelpWnd* w)
 	{
 		CniSplitterWnd* s = (CniSplitterWnd*)*(int*)((byte*)w + 116);
 		if (s == null)
@@ -126,7 +126,7 @@ internal static unsafe partial class Module1
 	}
 
 	// Shows or hides a pane window (a CWnd* as a number): WS_VISIBLE, WM_SHOWWINDOW when it changes.
-	internal static void dyv(long wnd, bool show, bool redraw)
+	internal static void ShowPaneWindow(long wnd, bool show, bool redraw)
 	{
 		Win32Window w = wnd == 0 ? null : GetWindow((HWND__*)*(int*)((byte*)wnd + 32));
 		if (w == null)
@@ -145,7 +145,7 @@ internal static unsafe partial class Module1
 	}
 
 	// Whether the item is the help window's current one; a new item becomes the current one.
-	internal static bool cve(en* current, int item)
+	internal static bool IsCurrentItem(ItemHolder* current, int item)
 	{
 		if (*(int*)current == item)
 		{
@@ -156,7 +156,7 @@ internal static unsafe partial class Module1
 	}
 
 	// Clears the help info: its six help strings, their context ids and flags.
-	internal static void eal(CmxuHelpInfo* h)
+	internal static void ClearHelpInfo(CmxuHelpInfo* h)
 	{
 		for (int i = 0; i < 6; i++)
 		{

@@ -1135,7 +1135,7 @@ internal partial class Module1
 
     internal static unsafe std.NotifyList.const_iterator* NormalizeConstIterator(std.NotifyList.const_iterator* self)
     {
-        InitConstIterator(self);
+        IncrementNotifyListIterator(self);
         return self;
     }
 }

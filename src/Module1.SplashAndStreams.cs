@@ -3,14 +3,14 @@ using System.Runtime.InteropServices;
 internal static unsafe partial class Module1
 {
 	/// <summary>The main window: the splash screen waits on it only while it is enabled.</summary>
-	internal static CWnd* bvp;
+	internal static CWnd* SplashMainWindow;
 	/// <summary>The window the splash screen is placed after.</summary>
-	internal static CWnd* bwa;
+	internal static CWnd* SplashInsertAfter;
 	/// <summary>Posted to the splash screen once it is shown; runs StartSplashTimer.</summary>
 	internal const uint SplashStartMessage = 0x0400;
 	private static AFX_MSGMAP* splashMap;
 
-	internal static AFX_MSGMAP* evf()
+	internal static AFX_MSGMAP* GetSplashThisMessageMap()
 	{
 		if (splashMap == null)
 		{
@@ -25,7 +25,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>Paints the splash background over its client area.</summary>
-	internal static void evr(CmxuSplashScreen* splash, CDC* dc)
+	internal static void PaintSplashBackground(CmxuSplashScreen* splash, CDC* dc)
 	{
 		tagRECT* rect = (tagRECT*)@new(16u);
 		GetClientRect(*(HWND__**)((byte*)splash + 32), rect);
@@ -41,9 +41,9 @@ internal static unsafe partial class Module1
 	internal static CmxuSplashScreen* ShowSplashScreen(CWnd* mainWnd)
 	{
 		CmxuSplashScreen* splash = (CmxuSplashScreen*)@new(184u);
-		HWND__* hWnd = AfxCreateWindow((CWnd*)splash, evf(), "Splash", "", 0x90000000u, null, 0);
-		bvp = mainWnd;
-		bwa = mainWnd;
+		HWND__* hWnd = AfxCreateWindow((CWnd*)splash, GetSplashThisMessageMap(), "Splash", "", 0x90000000u, null, 0);
+		SplashMainWindow = mainWnd;
+		SplashInsertAfter = mainWnd;
 		CenterSplashWindow((CWnd*)splash);
 		RefreshSplashWindow(splash);
 		PostMessageW(hWnd, SplashStartMessage, 0u, 0);
@@ -51,7 +51,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>Reads a 32-bit value in the stream's byte order.</summary>
-	internal static void est(int stream, CniStreamBase.ByteOrder order, int* value)
+	internal static void ReadStreamInt32(int stream, CniStreamBase.ByteOrder order, int* value)
 	{
 		byte* bytes = stackalloc byte[4];
 		if (NiStreamRead(stream, bytes, 4u) != 4u)
@@ -62,8 +62,6 @@ internal static unsafe partial class Module1
 			? bytes[0] << 24 | bytes[1] << 16 | bytes[2] << 8 | bytes[3]
 			: bytes[3] << 24 | bytes[2] << 16 | bytes[1] << 8 | bytes[0];
 	}
-
-	internal static void esu(int stream, CniStreamBase.ByteOrder order, int* value) => est(stream, order, value);
 
 	/// <summary>Refreshes the context on the worker thread and has the explorer redraw.</summary>
 	internal static void UpdateContextWorker(CmxuContext* ctx)

@@ -86,10 +86,10 @@ internal struct SecondaryWrapper { }
 internal struct GenericWrapper { }
 /// <summary>Current-item holder of the help window: the item at +0.</summary>
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-internal struct en { }
+internal struct ItemHolder { }
 /// <summary>Holds the application interface (ImxApp*) at +0.</summary>
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-internal struct gb { }
+internal struct AppHolder { }
 
 /// <summary>
 /// Notification target: vtable +0 (8-byte slots: 0 NotifySelectionDelayed, 1 NotifyItemSelected).

@@ -251,12 +251,6 @@ internal static unsafe partial class Module1
 		return (CmxuViewCache.ViewInfo**)*((int*)it + 1);
 	}
 
-	// NotifyList::const_iterator::operator++ (HandleTreeNode nodes).
-	internal static void InitConstIterator(std.NotifyList.const_iterator* it)
-	{
-		dwr(it);
-	}
-
 	// list::_Insert(where, first, last, forward_iterator_tag), std.ListContainer layout: proxy @0
 	// (its @0 points back to the list), _Myhead @4, _Mysize @8; nodes _Next @0, _Prev @4, value @8.
 	// Copies the values of [first, last) into new nodes before where; on failure the nodes

@@ -23,7 +23,7 @@ public unsafe class AppTests
 		Assert.Equal(3u, *flags);
 		Guid* iid = New<Guid>(16);
 		*iid = Module1.IID_IUnknown;
-		gb* holder = New<gb>(8);
+		AppHolder* holder = New<AppHolder>(8);
 		Assert.Equal(0, Module1.QueryAppInterface((AppWrapper*)app, (_GUID*)iid, (void**)holder));
 		Assert.Equal((int)app, (int)Module1.GetApp(holder));
 		Module1.ShutdownApp(app);

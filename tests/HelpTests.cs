@@ -24,7 +24,7 @@ public unsafe class HelpTests
 	public void HelpWindowShowsTheItemsHelpOnceTheUpdateEnds()
 	{
 		CmxuItemHelpWnd* w = Module1.CreateItemHelpWnd(null);
-		var item = (en*)Module1.@new(4);
+		var item = (ItemHolder*)Module1.@new(4);
 		*(int*)item = 7;
 		Module1.UpdateHelpForItem(w, item);
 		Module1.SetLayoutDeferred(w, true);

@@ -59,7 +59,7 @@ internal static unsafe class Program
 
 		CmxuItemHelpWnd* help = Module1.CreateItemHelpWnd(*(HWND__**)((byte*)main + 32));
 		CmxuHelpInfo* info = (CmxuHelpInfo*)((byte*)help + 140);
-		en* item = (en*)Module1.@new(4u);
+		ItemHolder* item = (ItemHolder*)Module1.@new(4u);
 		*(int*)item = 1;
 		Module1.UpdateHelpForItem(help, item);
 		std.ElementType* page = (std.ElementType*)Module1.@new(28u);

@@ -208,7 +208,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static ImxApp* GetApp(gb* holder)
+	internal unsafe static ImxApp* GetApp(AppHolder* holder)
 	{
 		return (ImxApp*)(*(int*)holder);
 	}
@@ -365,7 +365,7 @@ internal partial class Module1
 	internal unsafe static int OnInitDialog(CmxuPatentsDlg* dialog)
 	{
 		DialogGetResult((CDialog*)dialog);
-		eva(dialog, 13001);
+		ShowPatentsText(dialog, 13001);
 		return 1;
 	}
 
@@ -376,16 +376,16 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetSplashMessageMap(CmxuSplashScreen* splash)
 	{
-		return evf();
+		return GetSplashThisMessageMap();
 	}
 
 	internal unsafe static void CenterSplashWindow(CWnd* window)
 	{
-		// Does nothing while bwa is null; otherwise the window at offset 32 of bwa is passed to
+		// Does nothing while SplashInsertAfter is null; otherwise the window at offset 32 of SplashInsertAfter is passed to
 		// WindowCreateEx.
-		if (bwa != null)
+		if (SplashInsertAfter != null)
 		{
-			WindowCreateEx(window, (CWnd*)(*(int*)((nint)bwa + 32)), 0, 0, 0, 0, 19u);
+			WindowCreateEx(window, (CWnd*)(*(int*)((nint)SplashInsertAfter + 32)), 0, 0, 0, 0, 19u);
 		}
 	}
 
@@ -399,27 +399,27 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Wraps the raw device context in a CDC, hands it to evr, and returns 0.
+	/// Wraps the raw device context in a CDC, hands it to PaintSplashBackground, and returns 0.
 	/// </summary>
 	internal unsafe static int OnEraseBackground(CmxuSplashScreen* splash, uint hdc, int _)
 	{
 		CDC* dc = CreateDcObject((HDC__*)hdc);
-		evr(splash, dc);
+		PaintSplashBackground(splash, dc);
 		return 0;
 	}
 
 	internal unsafe static int StartSplashTimer(CmxuSplashScreen* splash, uint wParam, int _)
 	{
 		int handle;
-		// A null bvp becomes handle 0, and IsWindowEnabled(0) returns 0, which takes the quit
+		// A null SplashMainWindow becomes handle 0, and IsWindowEnabled(0) returns 0, which takes the quit
 		// branch.
-		if ((IntPtr)bvp == IntPtr.Zero)
+		if ((IntPtr)SplashMainWindow == IntPtr.Zero)
 		{
 			handle = 0;
 		}
 		else
 		{
-			handle = *(int*)((nint)bvp + 32);
+			handle = *(int*)((nint)SplashMainWindow + 32);
 		}
 		// Timer id 200 fires every 800 ms; its returned id is kept at offset 176 so OnSplashTimer
 		// can kill it.
