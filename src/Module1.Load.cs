@@ -2,7 +2,7 @@
  * Module load and unload: the module's own start-up stages behind RunGuardedLoad. The native part
  * (the MFC DLL state) and the per-process part (the module's managed initializers, which fill the
  * process exit list) run once per process in the default appdomain; the per-appdomain part and the
- * unload registration run for each load. The init lock is kept in a GCHandle held by FiberHandle.
+ * unload registration run for each load. The init lock is kept in a GCHandle held by InitLockHandle.
  */
 using System;
 using System.Runtime.CompilerServices;
@@ -49,30 +49,31 @@ internal enum __enative_startup_state
 }
 internal static unsafe partial class Module1
 {
-	internal static bool bxu;
-	internal static bool bxw;
-	internal static int bxx;
-	internal static bool bya;
-	internal static uint byg;
+	internal static bool PerProcessInitialized;
+	internal static bool NativeInitialized;
+	internal static int UserCount;
+	internal static bool OwnsNativeStartup;
+	internal static uint __exit_list_size;
 	// The exit-list ends hold delegate*<void>* values; they are declared void* because the Mono
 	// runtime here aborts on a field whose type is a pointer to a function pointer.
-	internal static void* byh;
-	internal static void* byi;
+	internal static void* __onexitbegin_m;
+	internal static void* __onexitend_m;
 	internal static uint __native_dllmain_reason = uint.MaxValue;
 	internal static uint __native_vcclrit_reason = uint.MaxValue;
 	internal static __enative_startup_state __native_startup_state;
 	internal static void* __onexitbegin_app_domain;
 	internal static void* __onexitend_app_domain;
 	internal static uint __exit_list_size_app_domain;
-	internal static int RetryCount;
-	internal static int LoadCount;
+	// Set once the load stages have run; swapped to 1 by the first process-exit unload.
+	internal static int Initialized;
+	internal static int Uninitialized;
 	internal static bool IsLoading;
-	internal static Progress.State DownloadProgress;
-	internal static Progress.State PreviousProgress;
-	internal static Progress.State UploadProgress;
-	internal static Progress.State CurrentProgress;
-	internal static void* FiberHandle;
-	internal static int ThreadId;
+	internal static Progress.State PrimaryProgress;
+	internal static Progress.State SecondaryProgress;
+	internal static Progress.State TertiaryProgress;
+	internal static Progress.State FallbackProgress;
+	internal static void* InitLockHandle;
+	internal static int InitLockCount;
 
 	// The module's initializer tables: native (the MFC DLL state) and per-process (global objects
 	// whose destructors go to the process exit list). Entries are function pointers (delegate*<void>,
@@ -114,13 +115,13 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>The module has per-process managed initializers.</summary>
-	internal static bool ewo()
+	internal static bool HasPerProcessInitializers()
 	{
 		return HasInitializers(perProcessInitializers);
 	}
 
 	/// <summary>The module has native initializers.</summary>
-	internal static bool ewp()
+	internal static bool HasNativeInitializers()
 	{
 		return HasInitializers(nativeInitializers);
 	}
@@ -130,9 +131,9 @@ internal static unsafe partial class Module1
 	/// (refused under the loader lock, that is inside DllMain attach or detach) and then the
 	/// per-process part with its exit list.
 	/// </summary>
-	internal static void ewr()
+	internal static void InitializeDefaultDomain()
 	{
-		if (ewp() && !bxw)
+		if (HasNativeInitializers() && !NativeInitialized)
 		{
 			if (!IsNativeRuntimeUnloading())
 			{
@@ -147,18 +148,18 @@ internal static unsafe partial class Module1
 				__native_startup_state = __enative_startup_state.initializing;
 				RunInitializers(nativeInitializers);
 				__native_startup_state = __enative_startup_state.initialized;
-				bya = true;
+				OwnsNativeStartup = true;
 			}
-			bxw = true;
+			NativeInitialized = true;
 		}
-		if (ewo() && !bxu)
+		if (HasPerProcessInitializers() && !PerProcessInitialized)
 		{
 			if (_initatexit_m() == 0)
 			{
 				throw new InvalidOperationException("The process exit list could not be set up.");
 			}
 			RunInitializers(perProcessInitializers);
-			bxu = true;
+			PerProcessInitialized = true;
 		}
 	}
 
@@ -166,44 +167,44 @@ internal static unsafe partial class Module1
 	/// Load body run by RunGuardedLoad: default appdomain (native and per-process parts), then the
 	/// appdomain's exit list and the unload events. Each stage first records its failure message.
 	/// </summary>
-	internal static void exf(LanguageSupport* languageSupport)
+	internal static void RunLoadStages(LanguageSupport* languageSupport)
 	{
 		ReportDefaultAppDomainLoadFailure(languageSupport);
 		SetHandleMessage((sx*)languageSupport, "The C++ module failed to load during appdomain initialization.\n");
 		_initatexit_app_domain();
 		RegisterUnloadEvents(languageSupport);
-		RetryCount = 1;
+		Initialized = 1;
 	}
 
 	/// <summary>
 	/// Uninitializes the default appdomain's share when the last user has left: the process exit
 	/// list and, if this module started the native part, the native exit list (MFC DLL detach).
 	/// </summary>
-	internal static void exi()
+	internal static void UninitializeDefaultDomain()
 	{
-		if (bxu || bxw)
+		if (PerProcessInitialized || NativeInitialized)
 		{
 			ExitCallback(null);
 		}
 	}
 
-	internal static void exu(object lockObject)
+	internal static void AllocInitLock(object lockObject)
 	{
-		FiberHandle = GCHandle.ToIntPtr(GCHandle.Alloc(lockObject)).ToPointer();
+		InitLockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(lockObject)).ToPointer();
 	}
 
-	internal static object exv()
+	internal static object GetInitLock()
 	{
-		if (FiberHandle == null) return null;
-		return GCHandle.FromIntPtr(new IntPtr(FiberHandle)).Target;
+		if (InitLockHandle == null) return null;
+		return GCHandle.FromIntPtr(new IntPtr(InitLockHandle)).Target;
 	}
 
-	internal static void exw()
+	internal static void FreeInitLock()
 	{
-		if (FiberHandle != null)
+		if (InitLockHandle != null)
 		{
-			GCHandle.FromIntPtr(new IntPtr(FiberHandle)).Free();
-			FiberHandle = null;
+			GCHandle.FromIntPtr(new IntPtr(InitLockHandle)).Free();
+			InitLockHandle = null;
 		}
 	}
 }

@@ -137,18 +137,18 @@ internal static unsafe partial class Module1
 		if (!TryEnterLock()) return -1;
 		try
 		{
-			if (byg == 0) return -1;
-			byte* begin = (byte*)_decode_pointer(byh), end = (byte*)_decode_pointer(byi);
-			if (end + sizeof(void*) > begin + byg * 4u)
+			if (__exit_list_size == 0) return -1;
+			byte* begin = (byte*)_decode_pointer(__onexitbegin_m), end = (byte*)_decode_pointer(__onexitend_m);
+			if (end + sizeof(void*) > begin + __exit_list_size * 4u)
 			{
-				byte* grown = (byte*)Marshal.ReAllocHGlobal((IntPtr)begin, (IntPtr)(byg * 8u)).ToPointer();
+				byte* grown = (byte*)Marshal.ReAllocHGlobal((IntPtr)begin, (IntPtr)(__exit_list_size * 8u)).ToPointer();
 				end = grown + (end - begin);
 				begin = grown;
-				byg *= 2u;
-				byh = _encode_pointer(begin);
+				__exit_list_size *= 2u;
+				__onexitbegin_m = _encode_pointer(begin);
 			}
 			*(void**)end = _encode_pointer(func);
-			byi = _encode_pointer(end + sizeof(void*));
+			__onexitend_m = _encode_pointer(end + sizeof(void*));
 			return 0;
 		}
 		finally
@@ -175,7 +175,7 @@ internal static unsafe partial class Module1
 		ReleaseInitLock();
 	}
 
-	internal static void _exit_callback() => RunExitList(ref byh, ref byi, ref byg);
+	internal static void _exit_callback() => RunExitList(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size);
 
 	internal static void _app_exit_callback() => RunExitList(ref __onexitbegin_app_domain, ref __onexitend_app_domain, ref __exit_list_size_app_domain);
 

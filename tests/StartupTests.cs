@@ -9,12 +9,12 @@ public unsafe class StartupTests
 
 	static void Reset()
 	{
-		Module1.bxu = Module1.bxw = Module1.bya = false;
-		Module1.bxx = 0;
+		Module1.PerProcessInitialized = Module1.NativeInitialized = Module1.OwnsNativeStartup = false;
+		Module1.UserCount = 0;
 		Module1.__native_startup_state = __enative_startup_state.uninitialized;
 		Module1.__native_dllmain_reason = Module1.__native_vcclrit_reason = uint.MaxValue;
-		Module1.ResetExitStatus();
-		Module1.ResetExitCounter();
+		Module1.ResetInitialized();
+		Module1.ResetUninitialized();
 	}
 
 	static LanguageSupport* NewLanguageSupport() => Module1.ConstructLanguageSupport((LanguageSupport*)Module1.@new(4u));
@@ -26,7 +26,7 @@ public unsafe class StartupTests
 		Module1.afxDllAttached = Module1.afxRawDllAttached = 1;
 		LanguageSupport* ls = NewLanguageSupport();
 		Module1.RunGuardedLoad(ls);
-		Assert.Equal((1, 2, 2), (Module1.bxx, Module1.afxDllAttached, Module1.afxRawDllAttached));
+		Assert.Equal((1, 2, 2), (Module1.UserCount, Module1.afxDllAttached, Module1.afxRawDllAttached));
 		Assert.False(Module1.IsNativeStartupPending());
 		exits = 0;
 		for (int i = 0; i < 20; i++)
@@ -34,8 +34,8 @@ public unsafe class StartupTests
 		Module1.OnProcessExit(null, EventArgs.Empty);
 		Module1.OnProcessExit(null, EventArgs.Empty);
 		Module1.ExitCallback(null);
-		Assert.Equal((20, 0, 1, 1), (exits, Module1.bxx, Module1.afxDllAttached, Module1.afxRawDllAttached));
-		Assert.True(Module1.FiberHandle == null && Module1.IsNativeStartupPending());
+		Assert.Equal((20, 0, 1, 1), (exits, Module1.UserCount, Module1.afxDllAttached, Module1.afxRawDllAttached));
+		Assert.True(Module1.InitLockHandle == null && Module1.IsNativeStartupPending());
 		Module1.DisposeLanguageSupport(ls);
 		Module1.delete(ls);
 		Module1.afxDllAttached = Module1.afxRawDllAttached = 0;
@@ -51,7 +51,7 @@ public unsafe class StartupTests
 		var e = Assert.Throws<ModuleLoadException>(() => Module1.RunGuardedLoad((LanguageSupport*)p));
 		Assert.Equal("The C++ module failed to load while attempting to initialize the default appdomain.\n", e.Message);
 		Assert.IsType<InvalidOperationException>(e.InnerException);
-		Assert.Equal(0, Module1.bxx);
+		Assert.Equal(0, Module1.UserCount);
 		Module1.DisposeLanguageSupport(ls);
 		Module1.delete(ls);
 		Reset();
@@ -62,7 +62,7 @@ public unsafe class StartupTests
 	{
 		Reset();
 		Assert.True(Module1.IsNativeStartupPending());
-		Module1.bxu = true;
+		Module1.PerProcessInitialized = true;
 		Assert.True(Module1.IsNativeStartupPending());
 		Module1.__native_startup_state = __enative_startup_state.initialized;
 		Assert.False(Module1.IsNativeStartupPending());

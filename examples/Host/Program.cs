@@ -13,7 +13,7 @@ internal static unsafe class Program
 		Module1.ConstructLanguageSupport(load);
 		Module1.RunGuardedLoad(load);
 		Module1.DisposeLanguageSupport(load);
-		Console.WriteLine($"load: users {Module1.bxx}, DLL attached {Module1.afxDllAttached}/{Module1.afxRawDllAttached}, start-up pending {Module1.IsNativeStartupPending()}");
+		Console.WriteLine($"load: users {Module1.UserCount}, DLL attached {Module1.afxDllAttached}/{Module1.afxRawDllAttached}, start-up pending {Module1.IsNativeStartupPending()}");
 
 		CmxMaxApp* app = (CmxMaxApp*)Module1.@new(24u);
 		uint* flags = (uint*)Module1.@new(4u);
@@ -114,7 +114,7 @@ internal static unsafe class Program
 		Module1.ShutdownApp(app);
 		Console.WriteLine($"stop: application {(Module1.IsMxInitialized() ? "running" : "stopped")}");
 		Module1.OnProcessExit(null, EventArgs.Empty);
-		Console.WriteLine($"unload: users {Module1.bxx}, DLL attached {Module1.afxDllAttached}/{Module1.afxRawDllAttached}, " +
+		Console.WriteLine($"unload: users {Module1.UserCount}, DLL attached {Module1.afxDllAttached}/{Module1.afxRawDllAttached}, " +
 			$"start-up pending {Module1.IsNativeStartupPending()}");
 		return 0;
 	}

@@ -555,13 +555,14 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Startup is pending when ewo holds and bxu is false, or when ewp holds, bxw is false and the
-	/// native startup state is still uninitialized.
+	/// Startup is pending when HasPerProcessInitializers holds and PerProcessInitialized is false,
+	/// or when HasNativeInitializers holds, NativeInitialized is false and the native startup state
+	/// is still uninitialized.
 	/// </summary>
 	internal static bool IsNativeStartupPending()
 	{
 		int pending;
-		if ((ewo() && !bxu) || (ewp() && !bxw && __native_startup_state == __enative_startup_state.uninitialized))
+		if ((HasPerProcessInitializers() && !PerProcessInitialized) || (HasNativeInitializers() && !NativeInitialized && __native_startup_state == __enative_startup_state.uninitialized))
 		{
 			pending = 1;
 		}
@@ -572,14 +573,14 @@ internal partial class Module1
 		return (byte)pending != 0;
 	}
 
-	internal static void ResetExitStatus()
+	internal static void ResetInitialized()
 	{
-		RetryCount = 0;
+		Initialized = 0;
 	}
 
-	internal static void ResetExitCounter()
+	internal static void ResetUninitialized()
 	{
-		LoadCount = 0;
+		Uninitialized = 0;
 	}
 
 	internal static void ClearInitFlag()
@@ -589,28 +590,28 @@ internal partial class Module1
 
 	internal static void ResetPrimaryProgress()
 	{
-		DownloadProgress = Progress.State.UNINITIALIZED;
+		PrimaryProgress = Progress.State.UNINITIALIZED;
 	}
 
 	internal static void ResetSecondaryProgress()
 	{
-		PreviousProgress = Progress.State.UNINITIALIZED;
+		SecondaryProgress = Progress.State.UNINITIALIZED;
 	}
 
 	internal static void ResetTertiaryProgress()
 	{
-		UploadProgress = Progress.State.UNINITIALIZED;
+		TertiaryProgress = Progress.State.UNINITIALIZED;
 	}
 
 	internal static void ResetFallbackProgress()
 	{
-		CurrentProgress = Progress.State.UNINITIALIZED;
+		FallbackProgress = Progress.State.UNINITIALIZED;
 	}
 
 	internal unsafe static void ReportDefaultAppDomainLoadFailure(LanguageSupport* languageSupport)
 	{
 		SetHandleMessage((sx*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		ewr();
+		InitializeDefaultDomain();
 	}
 
 	[DebuggerStepThrough]
@@ -626,20 +627,21 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Runs _exit_callback and clears bxu and bxw. _cexit runs and the startup state resets only
-	/// while bya is set; bya is then cleared, so _cexit runs at most once per time bya is set.
+	/// Runs _exit_callback and clears PerProcessInitialized and NativeInitialized. _cexit runs and
+	/// the startup state resets only while OwnsNativeStartup is set; OwnsNativeStartup is then
+	/// cleared, so _cexit runs at most once per time OwnsNativeStartup is set.
 	/// </summary>
 	internal unsafe static int ExitCallback(void* cookie)
 	{
 		_exit_callback();
-		bxu = false;
-		if (bya)
+		PerProcessInitialized = false;
+		if (OwnsNativeStartup)
 		{
 			_cexit();
 			__native_startup_state = __enative_startup_state.uninitialized;
-			bya = false;
+			OwnsNativeStartup = false;
 		}
-		bxw = false;
+		NativeInitialized = false;
 		return 0;
 	}
 
@@ -647,17 +649,17 @@ internal partial class Module1
 	[PrePrepareMethod]
 	internal static void OnProcessExit(object source, EventArgs arguments)
 	{
-		// Runs only when RetryCount is nonzero, and only for the caller that swaps LoadCount from
-		// 0 to 1; LoadCount stays 1 until ResetExitCounter clears it.
-		if (RetryCount != 0 && Interlocked.Exchange(ref LoadCount, 1) == 0)
+		// Runs only when Initialized is nonzero, and only for the caller that swaps Uninitialized from
+		// 0 to 1; Uninitialized stays 1 until ResetUninitialized clears it.
+		if (Initialized != 0 && Interlocked.Exchange(ref Uninitialized, 1) == 0)
 		{
-			// Decrements the shared user count; whichever caller takes it to zero runs exi after
-			// the app exit callback.
-			bool isLastUser = Interlocked.Decrement(ref bxx) == 0;
+			// Decrements the shared user count; whichever caller takes it to zero runs
+			// UninitializeDefaultDomain after the app exit callback.
+			bool isLastUser = Interlocked.Decrement(ref UserCount) == 0;
 			_app_exit_callback();
 			if (isLastUser)
 			{
-				exi();
+				UninitializeDefaultDomain();
 			}
 		}
 	}
@@ -668,11 +670,11 @@ internal partial class Module1
 	{
 		try
 		{
-			bool isLastUser = Interlocked.Decrement(ref bxx) == 0;
+			bool isLastUser = Interlocked.Decrement(ref UserCount) == 0;
 			RunAppExitCallback();
 			if (isLastUser)
 			{
-				exi();
+				UninitializeDefaultDomain();
 			}
 		}
 		catch (Exception exception)
@@ -704,10 +706,10 @@ internal partial class Module1
 			{
 				// The increment and the flag are set inside a finally block, so an abort cannot
 				// leave the count raised while the flag stays false.
-				Interlocked.Increment(ref bxx);
+				Interlocked.Increment(ref UserCount);
 				flag = true;
 			}
-			exf(languageSupport);
+			RunLoadStages(languageSupport);
 		}
 		catch (Exception innerException)
 		{
@@ -780,10 +782,10 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static ValueType GetAppDomainValue()
 	{
-		// Returns the GCHandle boxed from FiberHandle, or null while FiberHandle is zero.
-		if ((IntPtr)FiberHandle != IntPtr.Zero)
+		// Returns the GCHandle boxed from InitLockHandle, or null while InitLockHandle is zero.
+		if ((IntPtr)InitLockHandle != IntPtr.Zero)
 		{
-			IntPtr handlePointer = new IntPtr(FiberHandle);
+			IntPtr handlePointer = new IntPtr(InitLockHandle);
 			return (ValueType)GCHandle.FromIntPtr(handlePointer);
 		}
 		return null;
@@ -793,7 +795,7 @@ internal partial class Module1
 	internal static bool HasHandleTarget()
 	{
 		int hasTarget;
-		if (exv() == null)
+		if (GetInitLock() == null)
 		{
 			hasTarget = 0;
 		}
@@ -805,8 +807,8 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Reference-counted set-up: the first caller creates the lock object through exu and resets
-	/// ThreadId to 0. Every caller then increments ThreadId, which ReleaseInitLock later
+	/// Reference-counted set-up: the first caller creates the lock object through AllocInitLock and resets
+	/// InitLockCount to 0. Every caller then increments InitLockCount, which ReleaseInitLock later
 	/// decrements.
 	/// </summary>
 	[DebuggerStepThrough]
@@ -815,11 +817,11 @@ internal partial class Module1
 		if (!HasHandleTarget())
 		{
 			object value = new object();
-			FiberHandle = null;
-			exu(value);
-			ThreadId = 0;
+			InitLockHandle = null;
+			AllocInitLock(value);
+			InitLockCount = 0;
 		}
-		ThreadId++;
+		InitLockCount++;
 	}
 
 	[DebuggerStepThrough]
@@ -828,7 +830,7 @@ internal partial class Module1
 		bool result = false;
 		if (HasHandleTarget())
 		{
-			Monitor.Enter(exv());
+			Monitor.Enter(GetInitLock());
 			result = true;
 		}
 		return result;
@@ -840,7 +842,7 @@ internal partial class Module1
 		bool result = false;
 		if (HasHandleTarget())
 		{
-			Monitor.Exit(exv());
+			Monitor.Exit(GetInitLock());
 			result = true;
 		}
 		return result;
@@ -856,11 +858,11 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static void ReleaseInitLock()
 	{
-		// When the last user releases, ThreadId reaches 0 and exw runs.
-		ThreadId--;
-		if (ThreadId == 0)
+		// When the last user releases, InitLockCount reaches 0 and FreeInitLock runs.
+		InitLockCount--;
+		if (InitLockCount == 0)
 		{
-			exw();
+			FreeInitLock();
 		}
 	}
 
@@ -875,9 +877,9 @@ internal partial class Module1
 		if (EnsureLockAndCheck() == expected)
 		{
 			IntPtr buffer = Marshal.AllocHGlobal(128);
-			byh = (delegate*<void>*)(void*)_encode_pointer(buffer.ToPointer());
-			byi = byh;
-			byg = 32u;
+			__onexitbegin_m = (delegate*<void>*)(void*)_encode_pointer(buffer.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;
