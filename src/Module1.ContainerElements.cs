@@ -35,7 +35,7 @@ internal static unsafe partial class Module1
 		}
 	}
 
-	// NotifyTree::const_iterator ++ (HandleTree nodes, _Isnil @69), used by AdvanceIterator and NextConstIterator.
+	// NotifyTree::const_iterator ++ (HandleTree nodes, _Isnil @69), used by AdvanceIterator and NextIterator.
 	internal static void IncrementNotifyTreeIterator(std.NotifyTree.const_iterator* it)
 	{
 		StepTreeIterator(it, 69, true);

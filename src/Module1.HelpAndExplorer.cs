@@ -29,7 +29,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool AreConstIteratorsEqual(std.NotifyTree.const_iterator* _This, std.NotifyTree.const_iterator* _Right)
+	internal unsafe static bool AreIteratorsEqual(std.NotifyTree.const_iterator* _This, std.NotifyTree.const_iterator* _Right)
 	{
 		uint cookie = (uint)(*(int*)_This);
 		if (cookie != 0 && cookie == (uint)(*(int*)_Right))
@@ -42,27 +42,27 @@ internal partial class Module1
 		return *(int*)((byte*)_This + 4) == *(int*)((byte*)_Right + 4);
 	}
 
-	internal unsafe static std.HandleTree._Node* GetConstIteratorNode(std.NotifyTree.const_iterator* _This)
+	internal unsafe static std.HandleTree._Node* GetIteratorNode(std.NotifyTree.const_iterator* _This)
 	{
 		return *(std.HandleTree._Node**)((byte*)_This + 4);
 	}
 
-	internal unsafe static sbyte* GetNodeColorPointer(std.HandleTreeNode._Node* _Pnode)
+	internal unsafe static sbyte* GetNodeIsNilPointer(std.HandleTreeNode._Node* _Pnode)
 	{
 		return (sbyte*)((byte*)_Pnode + 73);
 	}
 
-	internal unsafe static std.HandleTreeNode._Node** GetNodeParentLink2(std.HandleTreeNode._Node* _Pnode)
+	internal unsafe static std.HandleTreeNode._Node** GetNodeLeftLink(std.HandleTreeNode._Node* _Pnode)
 	{
 		return (std.HandleTreeNode._Node**)_Pnode;
 	}
 
-	internal unsafe static std.HandleTreeNode._Node** GetNodeLeftLink2(std.HandleTreeNode._Node* _Pnode)
+	internal unsafe static std.HandleTreeNode._Node** GetNodeParentLink(std.HandleTreeNode._Node* _Pnode)
 	{
 		return (std.HandleTreeNode._Node**)((byte*)_Pnode + 4);
 	}
 
-	internal unsafe static std.HandleTreeNode._Node** GetNodeRightLink2(std.HandleTreeNode._Node* _Pnode)
+	internal unsafe static std.HandleTreeNode._Node** GetNodeRightLink(std.HandleTreeNode._Node* _Pnode)
 	{
 		return (std.HandleTreeNode._Node**)((byte*)_Pnode + 8);
 	}
@@ -72,49 +72,49 @@ internal partial class Module1
 		return (HWND__**)_Val;
 	}
 
-	internal unsafe static void FreeNodeBuffer(std.os* _Alnod, std.HandleTreeNode._Node* _Ptr, uint _Count)
+	internal unsafe static void FreeNodeBuffer(std.HandleTreeNodeAllocator* _Alnod, std.HandleTreeNode._Node* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
 
-	internal unsafe static void CleanupSelectedInfo(std.os* _Alnod, std.HandleTreeNode._Node* _Ptr)
+	internal unsafe static void CleanupSelectedInfo(std.HandleTreeNodeAllocator* _Alnod, std.HandleTreeNode._Node* _Ptr)
 	{
 		std.SelectedInfoSlot* ptr = (std.SelectedInfoSlot*)((byte*)_Ptr + 12);
 		byte* ptr2 = (byte*)ptr + 4;
 		NIIMCleanup((NiimGuid*)ptr2);
 	}
 
-	internal unsafe static sbyte* GetConstNodeColorPointer(std.HandleTree._Node* _Pnode)
+	internal unsafe static sbyte* GetNodeIsNilPointer(std.HandleTree._Node* _Pnode)
 	{
 		return (sbyte*)((byte*)_Pnode + 69);
 	}
 
-	internal unsafe static std.HandleTree._Node** GetConstNodeParentLink(std.HandleTree._Node* _Pnode)
+	internal unsafe static std.HandleTree._Node** GetNodeLeftLink(std.HandleTree._Node* _Pnode)
 	{
 		return (std.HandleTree._Node**)_Pnode;
 	}
 
-	internal unsafe static std.HandleTree._Node** GetConstNodeLeftLink(std.HandleTree._Node* _Pnode)
+	internal unsafe static std.HandleTree._Node** GetNodeParentLink(std.HandleTree._Node* _Pnode)
 	{
 		return (std.HandleTree._Node**)((byte*)_Pnode + 4);
 	}
 
-	internal unsafe static std.HandleTree._Node** GetConstNodeRightLink(std.HandleTree._Node* _Pnode)
+	internal unsafe static std.HandleTree._Node** GetNodeRightLink(std.HandleTree._Node* _Pnode)
 	{
 		return (std.HandleTree._Node**)((byte*)_Pnode + 8);
 	}
 
-	internal unsafe static HWND__** ToHwndPointerConst(std.NiimSlot* _Val)
+	internal unsafe static HWND__** ToHwndPointer(std.NiimSlot* _Val)
 	{
 		return (HWND__**)_Val;
 	}
 
-	internal unsafe static void FreeConstNodeBuffer(std.ou* _Alnod, std.HandleTree._Node* _Ptr, uint _Count)
+	internal unsafe static void FreeNodeBuffer(std.HandleTreeAllocator* _Alnod, std.HandleTree._Node* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
 
-	internal unsafe static void CleanupConstSelectedInfo(std.ou* _Alnod, std.HandleTree._Node* _Ptr)
+	internal unsafe static void CleanupSelectedInfo(std.HandleTreeAllocator* _Alnod, std.HandleTree._Node* _Ptr)
 	{
 		std.NiimSlot* ptr = (std.NiimSlot*)((byte*)_Ptr + 12);
 		NIIMCleanup((NiimGuid*)((byte*)ptr + 4));
@@ -126,18 +126,18 @@ internal partial class Module1
 		return _This;
 	}
 
-	internal unsafe static std.NotifyTree.const_iterator* NextConstIterator(std.NotifyTree.const_iterator* _This)
+	internal unsafe static std.NotifyTree.const_iterator* NextIterator(std.NotifyTree.const_iterator* _This)
 	{
 		IncrementNotifyTreeIterator(_This);
 		return _This;
 	}
 
-	internal unsafe static sbyte* GetNodeIsNilPointer(std.HandleTreeNode._Node* _Pnode)
+	internal unsafe static sbyte* GetNodeColorPointer(std.HandleTreeNode._Node* _Pnode)
 	{
 		return (sbyte*)((byte*)_Pnode + 72);
 	}
 
-	internal unsafe static sbyte* GetConstNodeIsNilPointer(std.HandleTree._Node* _Pnode)
+	internal unsafe static sbyte* GetNodeColorPointer(std.HandleTree._Node* _Pnode)
 	{
 		return (sbyte*)((byte*)_Pnode + 68);
 	}
@@ -158,7 +158,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static CmxuNotifyTarget.BaseDispatch*** CopyRangeForward(CmxuNotifyTarget.BaseDispatch*** _First, CmxuNotifyTarget.BaseDispatch*** _Last, CmxuNotifyTarget.BaseDispatch*** _Dest, std.ov* _Al)
+	internal unsafe static CmxuNotifyTarget.BaseDispatch*** CopyRangeForward(CmxuNotifyTarget.BaseDispatch*** _First, CmxuNotifyTarget.BaseDispatch*** _Last, CmxuNotifyTarget.BaseDispatch*** _Dest, std.DispatchPtrAllocator* _Al)
 	{
 		uint num = (uint)((int)_Last - (int)_First >> 2);
 		int num2 = (int)(num * 4);

@@ -16,10 +16,10 @@ using Microsoft.VisualC;
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
 internal struct LanguageSupport
 {
-	internal sx ErrorMessage;
+	internal StringHandleSlot ErrorMessage;
 }
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-internal struct sx
+internal struct StringHandleSlot
 {
 }
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
@@ -170,7 +170,7 @@ internal static unsafe partial class Module1
 	internal static void RunLoadStages(LanguageSupport* languageSupport)
 	{
 		ReportDefaultAppDomainLoadFailure(languageSupport);
-		SetHandleMessage((sx*)languageSupport, "The C++ module failed to load during appdomain initialization.\n");
+		SetHandleMessage((StringHandleSlot*)languageSupport, "The C++ module failed to load during appdomain initialization.\n");
 		_initatexit_app_domain();
 		RegisterUnloadEvents(languageSupport);
 		Initialized = 1;

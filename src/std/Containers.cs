@@ -548,15 +548,15 @@ namespace std
 	{
 	}
 	[NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-	internal struct os
+	internal struct HandleTreeNodeAllocator
 	{
 	}
 	[NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-	internal struct ou
+	internal struct HandleTreeAllocator
 	{
 	}
 	[NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-	internal struct ov
+	internal struct DispatchPtrAllocator
 	{
 	}
 	[NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
@@ -572,11 +572,11 @@ namespace std
 	{
 	}
 	[NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-	internal struct qh
+	internal struct HandleAllocator
 	{
 	}
 	[NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-	internal struct rz
+	internal struct HandlePtrAllocator
 	{
 	}
 }

@@ -239,7 +239,7 @@ internal partial class Module1
 	/// <summary>
 	/// Same forward copy as CopyRangeForward; the allocator argument is never read.
 	/// </summary>
-	internal unsafe static HWND__** CopyRangeQhPtr(std.qh* allocator, HWND__** first, HWND__** last, HWND__** dest)
+	internal unsafe static HWND__** CopyHandleRange(std.HandleAllocator* allocator, HWND__** first, HWND__** last, HWND__** dest)
 	{
 		uint count = (uint)(int)((long)last - (long)first >> 2);
 		int byteCount = (int)count * 4;
@@ -254,7 +254,7 @@ internal partial class Module1
 	/// <summary>
 	/// Forward copy of handle-pointer slots, 4 bytes each; the allocator argument is never read.
 	/// </summary>
-	internal unsafe static HWND__*** CopyRangeRz(HWND__*** first, HWND__*** last, HWND__*** dest, std.rz* allocator)
+	internal unsafe static HWND__*** CopyRangeForward(HWND__*** first, HWND__*** last, HWND__*** dest, std.HandlePtrAllocator* allocator)
 	{
 		uint count = (uint)(int)((long)last - (long)first >> 2);
 		int byteCount = (int)count * 4;
@@ -266,7 +266,7 @@ internal partial class Module1
 		return (HWND__***)end;
 	}
 
-	internal unsafe static HWND__** CopyRangeQh(std.qh* allocator, HWND__** first, HWND__** last, HWND__** dest)
+	internal unsafe static HWND__** CopyRangeAdvance(std.HandleAllocator* allocator, HWND__** first, HWND__** last, HWND__** dest)
 	{
 		uint count = (uint)(int)((long)last - (long)first >> 2);
 		int byteCount = (int)count * 4;
@@ -610,14 +610,14 @@ internal partial class Module1
 
 	internal unsafe static void ReportDefaultAppDomainLoadFailure(LanguageSupport* languageSupport)
 	{
-		SetHandleMessage((sx*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		SetHandleMessage((StringHandleSlot*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		InitializeDefaultDomain();
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void RegisterUnloadEvents(LanguageSupport* languageSupport)
 	{
-		SetHandleMessage((sx*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
+		SetHandleMessage((StringHandleSlot*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterShutdownHandler(OnProcessExit);
 	}
 
@@ -697,7 +697,7 @@ internal partial class Module1
 		{
 			// The slot holds the message for the stage now in progress, so a failure reports the
 			// last stage entered.
-			SetHandleMessage((sx*)languageSupport, "The C++ module failed to load.\n");
+			SetHandleMessage((StringHandleSlot*)languageSupport, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -718,7 +718,7 @@ internal partial class Module1
 			{
 				FinishUnloadGuarded(languageSupport, innerException);
 			}
-			ReportErrorWithException(GetHandleMessage((sx*)languageSupport), innerException);
+			ReportErrorWithException(GetHandleMessage((StringHandleSlot*)languageSupport), innerException);
 		}
 		catch
 		{
@@ -726,7 +726,7 @@ internal partial class Module1
 			{
 				FinishUnloadGuarded(languageSupport, null);
 			}
-			ReportErrorWithException(GetHandleMessage((sx*)languageSupport), (Exception)null);
+			ReportErrorWithException(GetHandleMessage((StringHandleSlot*)languageSupport), (Exception)null);
 		}
 	}
 
@@ -736,17 +736,17 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static LanguageSupport* ConstructLanguageSupport(LanguageSupport* languageSupport)
 	{
-		AllocHandleSx((sx*)languageSupport);
+		AllocStringHandle((StringHandleSlot*)languageSupport);
 		return languageSupport;
 	}
 
 	internal unsafe static void DisposeLanguageSupport(LanguageSupport* languageSupport)
 	{
-		FreeHandleSx((sx*)languageSupport);
+		FreeStringHandle((StringHandleSlot*)languageSupport);
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static sx* AllocHandleSx(sx* slot)
+	internal unsafe static StringHandleSlot* AllocStringHandle(StringHandleSlot* slot)
 	{
 		// The handle starts with a null target; SetHandleMessage fills it in later.
 		IntPtr handle = (IntPtr)GCHandle.Alloc(null);
@@ -755,7 +755,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeHandleSx(sx* slot)
+	internal unsafe static void FreeStringHandle(StringHandleSlot* slot)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)slot);
 		handle.Free();
@@ -763,7 +763,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static sx* SetHandleMessage(sx* slot, string message)
+	internal unsafe static StringHandleSlot* SetHandleMessage(StringHandleSlot* slot, string message)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)slot);
 		handle.Target = message;
@@ -773,7 +773,7 @@ internal partial class Module1
 	/// <summary>
 	/// Returns null until a message has been set.
 	/// </summary>
-	internal unsafe static string GetHandleMessage(sx* slot)
+	internal unsafe static string GetHandleMessage(StringHandleSlot* slot)
 	{
 		GCHandle handle = (GCHandle)new IntPtr(*(int*)slot);
 		return (string)handle.Target;
