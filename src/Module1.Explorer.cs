@@ -48,9 +48,9 @@ internal static unsafe partial class Module1
 			{
 				explorerMessageMap = AfxMessageMap(
 					(0x20u, (f, w, l) => ExplorerFrameOnSetCursor((CmxuExplorerFrame*)f, GetWindowFromHandle((HWND__*)w), (uint)l & 0xFFFFu, (uint)l >> 16)),
-					(0x21u, (f, w, l) => OnSysMenuCommand((CmxuExplorerFrame*)f, GetWindowFromHandle((HWND__*)w), (uint)l & 0xFFFFu, (uint)l >> 16)),
+					(0x21u, (f, w, l) => OnMouseActivate((CmxuExplorerFrame*)f, GetWindowFromHandle((HWND__*)w), (uint)l & 0xFFFFu, (uint)l >> 16)),
 					(0x05u, (f, w, l) => { OnSizeExplorer((CmxuExplorerFrame*)f, w, l & 0xFFFF, (int)((uint)l >> 16)); return 0; }),
-					(0x14u, (f, w, l) => OnPrepareDc((CmxuExplorerFrame*)f, CreateDcObject((HDC__*)w))),
+					(0x14u, (f, w, l) => OnEraseBackground((CmxuExplorerFrame*)f, CreateDcObject((HDC__*)w))),
 					(0x46u, (f, w, l) => { OnWindowPosChanging((CmxuExplorerFrame*)f, (tagWINDOWPOS*)l); return 0; }),
 					(1130u, (f, w, l) => ExplorerFrameOnItemQuery((CmxuExplorerFrame*)f, w, l)),
 					(1141u, (f, w, l) => IsMenuShownStatus((CmxuExplorerFrame*)f, w, l)),

@@ -17,7 +17,7 @@ internal static unsafe partial class Module1
 		{
 			if (BusyExceptWindowCount <= 0 || new IntPtr(*(int*)((byte*)frame + 32)) == (IntPtr)BusyExceptWindow)
 			{
-				return WindowGetStyle((CWnd*)frame);
+				return WindowDefault((CWnd*)frame);
 			}
 		}
 		SetCursor(LoadCursorW(null, (char*)WaitCursorId));

@@ -215,7 +215,7 @@ internal partial class Module1
 
 	internal unsafe static void OnShowWindowHelp(CmxuItemHelpBase* _This, int bShow, uint nStatus)
 	{
-		WindowGetStyle((CWnd*)_This);
+		WindowDefault((CWnd*)_This);
 	}
 
 	internal unsafe static void OnKillFocusHelp(CmxuItemHelpBase* _This, CWnd* pOldWnd)
@@ -234,7 +234,7 @@ internal partial class Module1
 
 	internal unsafe static void OnActivateFloatingHelp(CmxuItemHelpFloatingFrame* _This, int bActive, uint dwThreadID)
 	{
-		WindowGetStyle((CWnd*)_This);
+		WindowDefault((CWnd*)_This);
 	}
 
 	internal unsafe static AFX_MSGMAP* GetPaneMessageMap(CmxuItemHelpPane* _This)
@@ -352,7 +352,7 @@ internal partial class Module1
 
 	internal unsafe static void OnSizeHelpWnd(CmxuItemHelpWnd* _This, uint nType, int cx, int cy)
 	{
-		WindowGetStyle((CWnd*)_This);
+		WindowDefault((CWnd*)_This);
 		LayoutHelpPanes(_This);
 	}
 
@@ -363,7 +363,7 @@ internal partial class Module1
 
 	internal unsafe static void OnShowHelpWnd(CmxuItemHelpWnd* _This, int bShow, uint nStatus)
 	{
-		WindowGetStyle((CWnd*)_This);
+		WindowDefault((CWnd*)_This);
 	}
 
 	internal unsafe static void UpdatePaneSelection(CmxuItemHelpWnd* _This, CmxuItemHelpPane* pane)
@@ -474,7 +474,7 @@ internal partial class Module1
 		if (helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1)
 		{
 			int num2;
-			if (StdWStringLength(help) != 0 && StdWStringLess(GetFloatingHelpInfo(_This), help) && GetFloatingHelpContextId(_This) == helpContextID)
+			if (StdWStringLength(help) != 0 && StdWStringEqual(GetFloatingHelpInfo(_This), help) && GetFloatingHelpContextId(_This) == helpContextID)
 			{
 				num2 = 0;
 			}
@@ -489,7 +489,7 @@ internal partial class Module1
 		}
 		else
 		{
-			if (StdWStringLength(help) != 0 && StdWStringLess(GetActiveHelpInfo(_This), help) && GetActiveHelpContextId(_This) == helpContextID)
+			if (StdWStringLength(help) != 0 && StdWStringEqual(GetActiveHelpInfo(_This), help) && GetActiveHelpContextId(_This) == helpContextID)
 			{
 				num = 0;
 			}
@@ -524,7 +524,7 @@ internal partial class Module1
 				ptr = (std.ElementType*)((byte*)_This + 140);
 			}
 			int num2;
-			if (StdWStringLess(ptr, help) && GetFloatingHelpContextId(_This) == helpContextID)
+			if (StdWStringEqual(ptr, help) && GetFloatingHelpContextId(_This) == helpContextID)
 			{
 				num2 = 0;
 			}
@@ -548,7 +548,7 @@ internal partial class Module1
 			{
 				ptr = (std.ElementType*)((byte*)_This + 36);
 			}
-			if (StdWStringLess(ptr, help) && GetActiveHelpContextId(_This) == helpContextID)
+			if (StdWStringEqual(ptr, help) && GetActiveHelpContextId(_This) == helpContextID)
 			{
 				num = 0;
 			}
@@ -585,7 +585,7 @@ internal partial class Module1
 				ptr2 = (std.ElementType*)ptr;
 			}
 			int num2;
-			if (StdWStringLess(ptr2, help) && GetFloatingHelpContextId(_This) == helpContextID)
+			if (StdWStringEqual(ptr2, help) && GetFloatingHelpContextId(_This) == helpContextID)
 			{
 				num2 = 0;
 			}
@@ -610,7 +610,7 @@ internal partial class Module1
 			{
 				ptr2 = (std.ElementType*)ptr;
 			}
-			if (StdWStringLess(ptr2, help) && GetActiveHelpContextId(_This) == helpContextID)
+			if (StdWStringEqual(ptr2, help) && GetActiveHelpContextId(_This) == helpContextID)
 			{
 				num = 0;
 			}
@@ -787,7 +787,7 @@ internal partial class Module1
 	internal unsafe static void OnExplorerRefresh(CmxuExplorerFrame* _This, object sender, EventArgs args)
 	{
 		HWND__* ptr = *(HWND__**)((byte*)_This + 32);
-		WindowGetParentHandle((CWnd*)_This);
+		WindowDetach((CWnd*)_This);
 		WindowAttachHandle((CWnd*)_This, ptr);
 	}
 
@@ -804,17 +804,17 @@ internal partial class Module1
 		return 1;
 	}
 
-	internal unsafe static int OnSysMenuCommand(CmxuExplorerFrame* _This, CWnd* pDesktopWnd, uint nHitTest, uint message)
+	internal unsafe static int OnMouseActivate(CmxuExplorerFrame* _This, CWnd* pDesktopWnd, uint nHitTest, uint message)
 	{
 		ActivatedFrameWindow = *(int*)((byte*)_This + 32);
-		int result = WindowGetStyle((CWnd*)_This);
+		int result = WindowDefault((CWnd*)_This);
 		GetExplorerControl(_This).CloseMenus();
 		return result;
 	}
 
 	internal unsafe static void OnSizeExplorer(CmxuExplorerFrame* _This, uint nType, int cx, int cy)
 	{
-		WindowGetStyle((CWnd*)_This);
+		WindowDefault((CWnd*)_This);
 	}
 
 	internal unsafe static HWND__* GetParentHwnd(CmxuExplorerFrame* _This)
@@ -843,7 +843,7 @@ internal partial class Module1
 		return GetExplorerControl(_This).IsMenuShown() ? 1 : 0;
 	}
 
-	internal unsafe static int OnPrepareDc(CmxuExplorerFrame* _This, CDC* pDC)
+	internal unsafe static int OnEraseBackground(CmxuExplorerFrame* _This, CDC* pDC)
 	{
 		return 0;
 	}
@@ -909,7 +909,7 @@ internal partial class Module1
 
 	internal unsafe static void OnWindowPosChanging(CmxuExplorerFrame* _This, tagWINDOWPOS* lpwndpos)
 	{
-		WindowGetStyle((CWnd*)_This);
+		WindowDefault((CWnd*)_This);
 		*(int*)((byte*)lpwndpos + 24) = *(int*)((byte*)lpwndpos + 24) & -257;
 	}
 

@@ -135,7 +135,7 @@ internal static unsafe partial class Module1
 	{
 		if (HasNativeInitializers() && !NativeInitialized)
 		{
-			if (!IsNativeRuntimeUnloading())
+			if (!IsOutsideLoaderLock())
 			{
 				throw new InvalidOperationException("Managed code cannot be initialized under the loader lock.");
 			}

@@ -30,7 +30,7 @@ internal partial class Module1
             {
                 source = (std.ElementType*)((int)source - 28);
                 target = (std.ElementType*)((int)offset + (int)source);
-                StdWStringSwap(target, source);
+                StdWStringAssign(target, source);
             }
             while (source != _First);
         }
@@ -100,7 +100,7 @@ internal partial class Module1
             {
                 *((int*)data + 1) = 0;
                 *((int*)data + 2) = 1;
-                *(int*)data = GetMxCommandLine(s);
+                *(int*)data = ConvertStringToBSTR(s);
                 created = data;
                 done = true;
                 result = (int)created;

@@ -64,7 +64,7 @@ internal partial class Module1
     }
     unsafe internal static int WindowPreCreate(CmxuWnd* d, tagCREATESTRUCTW* cs)
     {
-        if (WindowCreate((CWnd*)d, cs) != 0)
+        if (WindowPreCreateWindow((CWnd*)d, cs) != 0)
         {
             *(int*)((nint)cs + 40) = (int)AfxRegisterWndClass(8u, LoadCursorW(null, 32512), null, null);
             return 1;
@@ -82,7 +82,7 @@ internal partial class Module1
     }
     unsafe internal static int RenameDialogInit(CmxuRenameItemDlg* d)
     {
-        DialogGetResult((CDialog*)d);
+        DialogOnInitDialog((CDialog*)d);
         WindowSetTitle((CWnd*)((nint)d + (nint)120), GetCharBufferData((ATL.AtlCharBuffer*)((nint)d + (nint)116)));
         SendMessageW(*(HWND__**)((nint)d + (nint)152), 177u, 0u, -1);
         return 1;

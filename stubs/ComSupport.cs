@@ -24,7 +24,7 @@ internal static unsafe partial class Module1
 	}
 
 	// _bstr_t::Data_t(const char*): the multibyte text (UTF-8 here) as a new BSTR; null gives 0.
-	internal static int GetMxCommandLine(sbyte* s)
+	internal static int ConvertStringToBSTR(sbyte* s)
 	{
 		if (s == null)
 		{

@@ -90,9 +90,8 @@ internal static unsafe partial class Module1
 		return *(uint*)((byte*)s + 20);
 	}
 
-	// Equality (operator==), despite the name: the SetItemHelp* callers use it as the
-	// "help text unchanged" test.
-	internal static bool StdWStringLess(std.ElementType* a, std.ElementType* b)
+	// operator==: the SetItemHelp* callers use it as the "help text unchanged" test.
+	internal static bool StdWStringEqual(std.ElementType* a, std.ElementType* b)
 	{
 		uint length = *(uint*)((byte*)a + 20);
 		if (length != *(uint*)((byte*)b + 20))
@@ -109,12 +108,6 @@ internal static unsafe partial class Module1
 			}
 		}
 		return true;
-	}
-
-	// Assignment *dst = *src, as copy_backward (CopyBackward) uses it.
-	internal static void StdWStringSwap(std.ElementType* dst, std.ElementType* src)
-	{
-		StdWStringAssign(dst, src);
 	}
 
 	internal static void StdWStringFromString(std.ElementType* dst, string s)

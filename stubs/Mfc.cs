@@ -155,7 +155,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>CDialog::OnInitDialog: loads the controls from the dialog's members.</summary>
-	internal static int DialogGetResult(CDialog* dlg)
+	internal static int DialogOnInitDialog(CDialog* dlg)
 	{
 		UpdateData(dlg, false);
 		return 1;
@@ -209,7 +209,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>CWnd::PreCreateWindow: a window without a class gets the default one.</summary>
-	internal static int WindowCreate(CWnd* wnd, tagCREATESTRUCTW* cs)
+	internal static int WindowPreCreateWindow(CWnd* wnd, tagCREATESTRUCTW* cs)
 	{
 		if (*(int*)((byte*)cs + 40) == 0)
 		{
@@ -219,7 +219,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>CWnd::SetWindowPos; the insert-after window is given by its handle.</summary>
-	internal static int WindowCreateEx(CWnd* wnd, CWnd* insertAfter, int x, int y, int cx, int cy, uint flags)
+	internal static int WindowSetPos(CWnd* wnd, CWnd* insertAfter, int x, int y, int cx, int cy, uint flags)
 	{
 		Win32Window w = GetWindow(*(HWND__**)((byte*)wnd + 32));
 		if (w == null) return 0;
@@ -240,7 +240,7 @@ internal static unsafe partial class Module1
 	internal static void WindowSetTitle(CWnd* wnd, char* text) => SetWindowTextW(*(HWND__**)((byte*)wnd + 32), text);
 
 	/// <summary>CWnd::Default: the message being handled goes to DefWindowProcW.</summary>
-	internal static int WindowGetStyle(CWnd* wnd)
+	internal static int WindowDefault(CWnd* wnd)
 	{
 		return DefWindowProcW(*(HWND__**)((byte*)wnd + 32), afxLastSentMsg.msg, afxLastSentMsg.wParam, afxLastSentMsg.lParam);
 	}
@@ -255,7 +255,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>CWnd::Detach: unbinds and returns the window handle.</summary>
-	internal static HWND__* WindowGetParentHandle(CWnd* wnd)
+	internal static HWND__* WindowDetach(CWnd* wnd)
 	{
 		HWND__* hWnd = *(HWND__**)((byte*)wnd + 32);
 		lock (afxHandleMap) afxHandleMap.Remove((int)hWnd);
@@ -321,5 +321,5 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>CWinThread::ExitInstance: the exit code of the last message loop.</summary>
-	internal static int ThreadSuspend(CWinThread* t) => *(int*)((byte*)t + 56);
+	internal static int ThreadExitInstance(CWinThread* t) => *(int*)((byte*)t + 56);
 }

@@ -66,14 +66,14 @@ public unsafe class StartupTests
 		Assert.True(Module1.IsNativeStartupPending());
 		Module1.__native_startup_state = __enative_startup_state.initialized;
 		Assert.False(Module1.IsNativeStartupPending());
-		Assert.True(Module1.IsNativeRuntimeUnloading());
+		Assert.True(Module1.IsOutsideLoaderLock());
 		Module1.__native_dllmain_reason = 1;
-		Assert.False(Module1.IsNativeRuntimeUnloading());
+		Assert.False(Module1.IsOutsideLoaderLock());
 		Module1.__native_vcclrit_reason = 0;
-		Assert.True(Module1.IsNativeRuntimeUnloading());
+		Assert.True(Module1.IsOutsideLoaderLock());
 		Module1.__native_vcclrit_reason = uint.MaxValue;
 		Module1.__native_dllmain_reason = 2;
-		Assert.True(Module1.IsNativeRuntimeUnloading());
+		Assert.True(Module1.IsOutsideLoaderLock());
 		Reset();
 	}
 }

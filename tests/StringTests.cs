@@ -69,7 +69,7 @@ namespace mswUI.Tests
 			// insert(begin(), "z"): construct the new last from the old last, shift [0,2) to [1,3).
 			Module1.ConstructElementAt(null, e + 3, e + 2);
 			Assert.True(Module1.CopyBackward(e, e + 2, e + 3) == e + 1);
-			Module1.StdWStringSwap(e, src + 3);
+			Module1.StdWStringAssign(e, src + 3);
 			((int*)v)[4] = (int)(e + 4);
 			string[] expected = { "z", "b", "c", "a string longer than seven" };
 			for (uint i = 0; i < 4; i++)

@@ -295,11 +295,11 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// OleUninitialize runs after ThreadSuspend; the result is always 1.
+	/// OleUninitialize runs after ThreadExitInstance; the result is always 1.
 	/// </summary>
 	internal unsafe static int CleanupThread(CmxuExplorerThread* thread)
 	{
-		ThreadSuspend((CWinThread*)thread);
+		ThreadExitInstance((CWinThread*)thread);
 		OleUninitialize();
 		return 1;
 	}
@@ -364,14 +364,14 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int OnInitDialog(CmxuPatentsDlg* dialog)
 	{
-		DialogGetResult((CDialog*)dialog);
+		DialogOnInitDialog((CDialog*)dialog);
 		ShowPatentsText(dialog, 13001);
 		return 1;
 	}
 
 	internal unsafe static void OnFocusChanged(CWnd* window, CWnd* pFocusWnd)
 	{
-		WindowGetStyle(window);
+		WindowDefault(window);
 	}
 
 	internal unsafe static AFX_MSGMAP* GetSplashMessageMap(CmxuSplashScreen* splash)
@@ -382,10 +382,10 @@ internal partial class Module1
 	internal unsafe static void CenterSplashWindow(CWnd* window)
 	{
 		// Does nothing while SplashInsertAfter is null; otherwise the window at offset 32 of SplashInsertAfter is passed to
-		// WindowCreateEx.
+		// WindowSetPos.
 		if (SplashInsertAfter != null)
 		{
-			WindowCreateEx(window, (CWnd*)(*(int*)((nint)SplashInsertAfter + 32)), 0, 0, 0, 0, 19u);
+			WindowSetPos(window, (CWnd*)(*(int*)((nint)SplashInsertAfter + 32)), 0, 0, 0, 0, 19u);
 		}
 	}
 
@@ -442,15 +442,15 @@ internal partial class Module1
 	{
 		PostQuitMessage(0);
 		KillTimer((HWND__*)(*(int*)((nint)splash + 32)), (uint)(*(int*)((nint)splash + 176)));
-		WindowGetStyle((CWnd*)splash);
+		WindowDefault((CWnd*)splash);
 	}
 
 	internal unsafe static void OnSystemCommand(CmxuSplashScreen* splash, uint nID, int lParam)
 	{
-		// Every system command other than 61536 goes to WindowGetStyle; 61536 is ignored.
+		// Every system command other than 61536 goes to WindowDefault; 61536 is ignored.
 		if (61536 != nID)
 		{
-			WindowGetStyle((CWnd*)splash);
+			WindowDefault((CWnd*)splash);
 		}
 	}
 
@@ -505,7 +505,7 @@ internal partial class Module1
 	/// Otherwise it returns true only for a DllMain reason other than 0 and 1. Example: DllMain
 	/// reason 1 with vcclrit unset returns false.
 	/// </summary>
-	internal static bool IsNativeRuntimeUnloading()
+	internal static bool IsOutsideLoaderLock()
 	{
 		int dllMainSet;
 		if (__native_dllmain_reason == uint.MaxValue)
