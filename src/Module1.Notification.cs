@@ -1,6 +1,4 @@
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
-using MFCMIFC80;
 
 internal partial class Module1
 {

@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 internal static unsafe partial class Module1
 {
 	/// <summary>The main window: the splash screen waits on it only while it is enabled.</summary>

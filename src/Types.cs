@@ -6,8 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Microsoft.VisualC;
 
-namespace MFCMIFC80 { }
-namespace b { }
 namespace msclr.delegate_map.@internal
 {
 	/// <summary>Delegate-map sink holder: GCHandle of the managed proxy at +4.</summary>
