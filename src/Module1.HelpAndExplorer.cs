@@ -165,7 +165,7 @@ internal partial class Module1
 		sbyte* ptr = (sbyte*)_Dest + num2;
 		if (num > 0)
 		{
-			memmove_s((void*)_Dest, (uint)num2, (void*)_First, (uint)num2);
+			memmove_s(_Dest, (uint)num2, _First, (uint)num2);
 		}
 		return (CmxuNotifyTarget.BaseDispatch***)ptr;
 	}
@@ -177,7 +177,7 @@ internal partial class Module1
 		sbyte* ptr = (sbyte*)_Ptr + num2;
 		if (num > 0)
 		{
-			memmove_s((void*)_Ptr, (uint)num2, (void*)_First, (uint)num2);
+			memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
 		}
 		return (CmxuNotifyTarget.BaseDispatch**)ptr;
 	}
@@ -189,7 +189,7 @@ internal partial class Module1
 		CmxuNotifyTarget.BaseDispatch** ptr = (CmxuNotifyTarget.BaseDispatch**)((byte*)_Dest - num2);
 		if (num > 0)
 		{
-			memmove_s((void*)ptr, (uint)num2, (void*)_First, (uint)num2);
+			memmove_s(ptr, (uint)num2, _First, (uint)num2);
 		}
 		return ptr;
 	}
@@ -344,8 +344,7 @@ internal partial class Module1
 		}
 		else
 		{
-			byte b = 1;
-			num = b;
+			num = 1;
 		}
 		return (byte)num != 0;
 	}
@@ -402,8 +401,7 @@ internal partial class Module1
 			}
 			ShowPaneWindow(num, *((byte*)_This + 112) != 0, true);
 			byte b7 = (byte)((*((byte*)_This + 96) == 0) ? 1u : 0u);
-			byte b8 = b7;
-			ShowPaneWindow(*(int*)((byte*)_This + 88), b8 != 0, true);
+			ShowPaneWindow(*(int*)((byte*)_This + 88), b7 != 0, true);
 			byte b9 = *((byte*)_This + 96);
 			if (b9 == 0 && *((byte*)_This + 112) == 0)
 			{
@@ -411,8 +409,7 @@ internal partial class Module1
 			}
 			else
 			{
-				byte b10 = 1;
-				num2 = b10;
+				num2 = 1;
 			}
 			flag = (byte)num2 != 0;
 			SplitterSetVisible((CniSplitterWnd*)(*(int*)((byte*)_This + 116)), 0, b9 != 0, flag, false);
@@ -480,8 +477,7 @@ internal partial class Module1
 			}
 			else
 			{
-				byte b = 1;
-				num2 = b;
+				num2 = 1;
 			}
 			flag = (byte)num2 != 0;
 			StdWStringAssign((std.ElementType*)((byte*)_This + 108), help);
@@ -495,8 +491,7 @@ internal partial class Module1
 			}
 			else
 			{
-				byte b2 = 1;
-				num = b2;
+				num = 1;
 			}
 			flag = (byte)num != 0;
 			StdWStringAssign((std.ElementType*)_This, help);
@@ -530,8 +525,7 @@ internal partial class Module1
 			}
 			else
 			{
-				byte b = 1;
-				num2 = b;
+				num2 = 1;
 			}
 			flag = (byte)num2 != 0;
 			StdWStringAssign((std.ElementType*)((byte*)_This + 172), help);
@@ -554,8 +548,7 @@ internal partial class Module1
 			}
 			else
 			{
-				byte b2 = 1;
-				num = b2;
+				num = 1;
 			}
 			flag = (byte)num != 0;
 			StdWStringAssign((std.ElementType*)((byte*)_This + 72), help);
@@ -591,8 +584,7 @@ internal partial class Module1
 			}
 			else
 			{
-				byte b = 1;
-				num2 = b;
+				num2 = 1;
 			}
 			flag = (byte)num2 != 0;
 			StdWStringAssign((std.ElementType*)ptr, help);
@@ -616,8 +608,7 @@ internal partial class Module1
 			}
 			else
 			{
-				byte b2 = 1;
-				num = b2;
+				num = 1;
 			}
 			flag = (byte)num != 0;
 			StdWStringAssign((std.ElementType*)ptr, help);
@@ -740,8 +731,7 @@ internal partial class Module1
 		}
 		else
 		{
-			byte b = 1;
-			num = b;
+			num = 1;
 		}
 		return (byte)num != 0;
 	}
@@ -877,7 +867,7 @@ internal partial class Module1
 					if (InterlockedDecrement((int*)ptr3) == 0)
 					{
 						CloseHandle((void*)(*(int*)ptr2));
-						delete((void*)ptr);
+						delete(ptr);
 					}
 					return handled;
 				}

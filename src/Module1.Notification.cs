@@ -4,12 +4,12 @@ internal partial class Module1
 {
     internal static unsafe void FreeElement(std.ElementAllocator* self, std.ElementType* _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe void FreeCommandId(std.CommandIdAllocator* self, _mxCmdID* _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe std.ElementType* CopyBackward(std.ElementType* _First, std.ElementType* _Last, std.ElementType* _Dest)
@@ -79,7 +79,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)target, (void*)place);
+                delete(target, place);
             }
         }
     }
@@ -113,7 +113,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)data);
+                delete(data);
             }
         }
         *(int*)self = result;
@@ -158,7 +158,7 @@ internal partial class Module1
             {
                 ReleaseBuffer((void*)buffer);
             }
-            delete((void*)data);
+            delete(data);
         }
         return refCount;
     }
@@ -314,7 +314,7 @@ internal partial class Module1
 
     internal static unsafe void FreeTreeNode(std.TreeAllocator* self, std.TreeNodeSlot._Node* _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe sbyte* GetNodeColor(std.TreeNode._Node* _Pnode)
@@ -349,7 +349,7 @@ internal partial class Module1
 
     internal static unsafe void FreeMapNode(std.MapNodeAllocator* self, std.TreeNode._Node* _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe void DestroyTree(std.ListStorage* self, std.TreeNode._Node* _Rootnode)
@@ -366,7 +366,7 @@ internal partial class Module1
             {
                 DestroyTree(self, *GetNodeRightLink(next));
                 next = *GetNodeLeftLink(next);
-                delete((void*)current);
+                delete(current);
                 current = next;
             }
             while (*GetNodeIsNil(next) == 0);
@@ -512,7 +512,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -544,7 +544,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -576,7 +576,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -608,7 +608,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -645,7 +645,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -685,7 +685,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -717,7 +717,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -749,7 +749,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -781,7 +781,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -813,7 +813,7 @@ internal partial class Module1
         {
             if (!done)
             {
-                delete((void*)block);
+                delete(block);
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)clone;
@@ -956,7 +956,7 @@ internal partial class Module1
 
     internal static unsafe void FreeDispatchArray(std.CopyHandle* self, CmxuNotifyTarget.BaseDispatch** _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe sbyte* GetTreeNodeColor(std.DispatchTreeNode._Node* _Pnode)
@@ -991,7 +991,7 @@ internal partial class Module1
 
     internal static unsafe void FreeTreeNodeStorage(std.DispatchTreeAllocator* self, std.DispatchTreeNode._Node* _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe HWND__** GetNodeValueHandle(std.HandleTreeNode._Node* _Pnode)
@@ -1012,7 +1012,7 @@ internal partial class Module1
                 next = *(std.HandleTreeNode._Node**)next;
                 std.SelectedInfoSlot* slot = (std.SelectedInfoSlot*)((int)_Rootnode + 12);
                 NIIMCleanup((NiimGuid*)((int)slot + 4));
-                delete((void*)_Rootnode);
+                delete(_Rootnode);
                 _Rootnode = next;
             }
             while (*((sbyte*)next + 73) == 0);
@@ -1053,7 +1053,7 @@ internal partial class Module1
                 next = *(std.HandleTree._Node**)next;
                 std.NiimSlot* slot = (std.NiimSlot*)((int)_Rootnode + 12);
                 NIIMCleanup((NiimGuid*)((int)slot + 4));
-                delete((void*)_Rootnode);
+                delete(_Rootnode);
                 _Rootnode = next;
             }
             while (*((sbyte*)next + 69) == 0);
@@ -1106,7 +1106,7 @@ internal partial class Module1
 
     internal static unsafe void FreeListNode(std.ListAllocator* self, std.ListNode._Node* _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

@@ -30,7 +30,7 @@ internal partial class Module1
     {
         try
         {
-            InitializeCriticalSection((_RTL_CRITICAL_SECTION*)((nint)d + (nint)8));
+            InitializeCriticalSection((_RTL_CRITICAL_SECTION*)((nint)d + 8));
         }
         catch when (Marshal.GetExceptionCode() == unchecked((int)0xC0000017))
         {
@@ -42,7 +42,7 @@ internal partial class Module1
     {
         try
         {
-            EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)d + (nint)8));
+            EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)d + 8));
         }
         catch when (Marshal.GetExceptionCode() == unchecked((int)0xC0000017))
         {
@@ -52,7 +52,7 @@ internal partial class Module1
     }
     unsafe internal static int CriticalSectionUnlock(CCriticalSection* d)
     {
-        LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)d + (nint)8));
+        LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)d + 8));
         return 1;
     }
     unsafe internal static uint ContextUpdateThreadProc(void* data)
@@ -77,14 +77,14 @@ internal partial class Module1
     }
     unsafe internal static void RenameDialogDataExchange(CmxuRenameItemDlg* d, CDataExchange* pDX)
     {
-        DDX_Control(pDX, 11141, (CWnd*)((nint)d + (nint)120));
-        DDX_Text(pDX, 11141, (ATL.AtlStringHandle*)((nint)d + (nint)116));
+        DDX_Control(pDX, 11141, (CWnd*)((nint)d + 120));
+        DDX_Text(pDX, 11141, (ATL.AtlStringHandle*)((nint)d + 116));
     }
     unsafe internal static int RenameDialogInit(CmxuRenameItemDlg* d)
     {
         DialogOnInitDialog((CDialog*)d);
-        WindowSetTitle((CWnd*)((nint)d + (nint)120), GetCharBufferData((ATL.AtlCharBuffer*)((nint)d + (nint)116)));
-        SendMessageW(*(HWND__**)((nint)d + (nint)152), 177u, 0u, -1);
+        WindowSetTitle((CWnd*)((nint)d + 120), GetCharBufferData((ATL.AtlCharBuffer*)((nint)d + 116)));
+        SendMessageW(*(HWND__**)((nint)d + 152), 177u, 0u, -1);
         return 1;
     }
     [return: MarshalAs(UnmanagedType.U1)]
@@ -108,7 +108,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool ViewCacheGetWindow(CmxuViewCache* d, HWND__** win)
     {
-        uint m_hWnd = (uint)(*(int*)((nint)d + (nint)32));
+        uint m_hWnd = (uint)(*(int*)((nint)d + 32));
         if (m_hWnd == 0)
         {
             *win = null;
@@ -127,13 +127,13 @@ internal partial class Module1
     }
     unsafe internal static std.CookieSet.iterator* End(std.CookieSet* d, std.CookieSet.iterator* h)
     {
-        *(int*)((nint)h + (nint)4) = *(int*)((nint)d + (nint)24);
+        *(int*)((nint)h + 4) = *(int*)((nint)d + 24);
         *(int*)h = *(int*)d;
         return h;
     }
     unsafe internal static std.DataItemCache.iterator* End(std.DataItemCache* d, std.DataItemCache.iterator* h)
     {
-        *(int*)((nint)h + (nint)4) = *(int*)((nint)d + (nint)24);
+        *(int*)((nint)h + 4) = *(int*)((nint)d + 24);
         *(int*)h = *(int*)d;
         return h;
     }
@@ -149,7 +149,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) != *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) != *(int*)((nint)_Right + 4);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool NotEqual(std.CookieSet.const_iterator* d, std.CookieSet.const_iterator* _Right)
@@ -159,7 +159,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) != *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) != *(int*)((nint)_Right + 4);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool Equal(std.TreeIterator* d, std.TreeIterator* _Right)
@@ -169,7 +169,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) == *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) == *(int*)((nint)_Right + 4);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool NotEqual(std.TreeIterator* d, std.TreeIterator* _Right)
@@ -179,7 +179,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) != *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) != *(int*)((nint)_Right + 4);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool NotEqual(std.DataItemCache.const_iterator* d, std.DataItemCache.const_iterator* _Right)
@@ -189,7 +189,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) != *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) != *(int*)((nint)_Right + 4);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool NotEqual(std.ViewInfoMap.const_iterator* d, std.ViewInfoMap.const_iterator* _Right)
@@ -199,7 +199,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) != *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) != *(int*)((nint)_Right + 4);
     }
     unsafe internal static void ReleaseGuard(std.ProxyGuard1* d)
     {
@@ -227,15 +227,15 @@ internal partial class Module1
     }
     unsafe internal static sbyte* NodeColor(std.CookieTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)20);
+        return (sbyte*)((nint)_Pnode + 20);
     }
     unsafe internal static sbyte* NodeIsNil(std.CookieTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)21);
+        return (sbyte*)((nint)_Pnode + 21);
     }
     unsafe internal static CmxuViewCache.CookieRecipe** NodeValue(std.CookieTreeVal._Node* _Pnode)
     {
-        return (CmxuViewCache.CookieRecipe**)((nint)_Pnode + (nint)12);
+        return (CmxuViewCache.CookieRecipe**)((nint)_Pnode + 12);
     }
     unsafe internal static std.CookieTreeVal._Node** NodeLeft(std.CookieTreeVal._Node* _Pnode)
     {
@@ -251,11 +251,11 @@ internal partial class Module1
     }
     unsafe internal static std.CookieTreeVal._Node** Rightmost(std.CookieSet* d)
     {
-        return (std.CookieTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 8);
+        return (std.CookieTreeVal._Node**)(*(int*)((nint)d + 24) + 8);
     }
     unsafe internal static std.CookieTreeVal._Node** Root(std.CookieSet* d)
     {
-        return (std.CookieTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 4);
+        return (std.CookieTreeVal._Node**)(*(int*)((nint)d + 24) + 4);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool Less(std.CookieLess* d, CmxuViewCache.CookieRecipe** _Left, CmxuViewCache.CookieRecipe** _Right)
@@ -268,15 +268,15 @@ internal partial class Module1
     }
     unsafe internal static sbyte* NodeColor(std.DataItemTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)40);
+        return (sbyte*)((nint)_Pnode + 40);
     }
     unsafe internal static sbyte* NodeIsNil(std.DataItemTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)41);
+        return (sbyte*)((nint)_Pnode + 41);
     }
     unsafe internal static DataItemValue* NodeValue(std.DataItemTreeVal._Node* _Pnode)
     {
-        return (DataItemValue*)((nint)_Pnode + (nint)12);
+        return (DataItemValue*)((nint)_Pnode + 12);
     }
     unsafe internal static std.DataItemTreeVal._Node** NodeLeft(std.DataItemTreeVal._Node* _Pnode)
     {
@@ -292,11 +292,11 @@ internal partial class Module1
     }
     unsafe internal static std.DataItemTreeVal._Node** Rightmost(std.DataItemCache* d)
     {
-        return (std.DataItemTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 8);
+        return (std.DataItemTreeVal._Node**)(*(int*)((nint)d + 24) + 8);
     }
     unsafe internal static std.DataItemTreeVal._Node** Root(std.DataItemCache* d)
     {
-        return (std.DataItemTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 4);
+        return (std.DataItemTreeVal._Node**)(*(int*)((nint)d + 24) + 4);
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool Less(std.DataItemLess* d, DataItemValue* _Left, DataItemValue* _Right)
@@ -320,15 +320,15 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) == *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) == *(int*)((nint)_Right + 4);
     }
     unsafe internal static std.CookieTreeVal._Node* IteratorNode(std.CookieSet.const_iterator* d)
     {
-        return (std.CookieTreeVal._Node*)(*(int*)((nint)d + (nint)4));
+        return (std.CookieTreeVal._Node*)(*(int*)((nint)d + 4));
     }
     unsafe internal static sbyte* NodeIsNil(std.ViewInfoTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)17);
+        return (sbyte*)((nint)_Pnode + 17);
     }
     unsafe internal static std.ViewInfoTreeVal._Node** NodeLeft(std.ViewInfoTreeVal._Node* _Pnode)
     {
@@ -355,7 +355,7 @@ internal partial class Module1
     }
     unsafe internal static std.ViewInfoTreeVal._Node** Root(std.ViewInfoMap* d)
     {
-        return (std.ViewInfoTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 4);
+        return (std.ViewInfoTreeVal._Node**)(*(int*)((nint)d + 24) + 4);
     }
     unsafe internal static std.DataItemCache.const_iterator* IncrementIterator(std.DataItemCache.const_iterator* d)
     {
@@ -370,11 +370,11 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) == *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) == *(int*)((nint)_Right + 4);
     }
     unsafe internal static std.DataItemTreeVal._Node* IteratorNode(std.DataItemCache.const_iterator* d)
     {
-        return (std.DataItemTreeVal._Node*)(*(int*)((nint)d + (nint)4));
+        return (std.DataItemTreeVal._Node*)(*(int*)((nint)d + 4));
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool Equal(std.ViewInfoMap.const_iterator* d, std.ViewInfoMap.const_iterator* _Right)
@@ -384,7 +384,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) == *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) == *(int*)((nint)_Right + 4);
     }
     unsafe internal static void ReleaseGuard(std.ProxyGuard7* d)
     {
@@ -408,20 +408,20 @@ internal partial class Module1
     }
     unsafe internal static void PopFront(std.PointerDeque* d)
     {
-        uint size = (uint)(*(int*)((nint)d + (nint)28));
+        uint size = (uint)(*(int*)((nint)d + 28));
         if (size != 0)
         {
-            *(int*)((nint)d + (nint)24) = *(int*)((nint)d + (nint)24) + 1;
-            uint offset = (uint)(*(int*)((nint)d + (nint)24));
-            if ((uint)(*(int*)((nint)d + (nint)20) << 2) <= offset)
+            *(int*)((nint)d + 24) = *(int*)((nint)d + 24) + 1;
+            uint offset = (uint)(*(int*)((nint)d + 24));
+            if ((uint)(*(int*)((nint)d + 20) << 2) <= offset)
             {
-                *(int*)((nint)d + (nint)24) = 0;
+                *(int*)((nint)d + 24) = 0;
             }
             uint remaining = size - 1;
-            *(int*)((nint)d + (nint)28) = (int)remaining;
+            *(int*)((nint)d + 28) = (int)remaining;
             if (remaining == 0)
             {
-                *(int*)((nint)d + (nint)24) = 0;
+                *(int*)((nint)d + 24) = 0;
             }
         }
     }
@@ -444,7 +444,7 @@ internal partial class Module1
     }
     unsafe internal static sbyte* NodeColor(std.ViewInfoTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)16);
+        return (sbyte*)((nint)_Pnode + 16);
     }
     unsafe internal static std.ViewInfoTreeVal._Node** NodeParent(std.ViewInfoTreeVal._Node* _Pnode)
     {
@@ -462,9 +462,9 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool Buy(std.HelpInfoVector* d, uint _Capacity)
     {
-        *(int*)((nint)d + (nint)12) = 0;
-        *(int*)((nint)d + (nint)16) = 0;
-        *(int*)((nint)d + (nint)20) = 0;
+        *(int*)((nint)d + 12) = 0;
+        *(int*)((nint)d + 16) = 0;
+        *(int*)((nint)d + 20) = 0;
 
         if (_Capacity == 0)
         {
@@ -474,59 +474,59 @@ internal partial class Module1
         {
             ThrowLengthError();
         }
-        CmxuViewCache.HelpInfo* _Raw = Allocate((std.HelpInfoAllocator*)((nint)d + (nint)8), _Capacity);
-        *(CmxuViewCache.HelpInfo**)((nint)d + (nint)12) = _Raw;
-        *(CmxuViewCache.HelpInfo**)((nint)d + (nint)16) = _Raw;
-        *(int*)((nint)d + (nint)20) = (int)((int)_Capacity * 84 + (nint)_Raw);
+        CmxuViewCache.HelpInfo* _Raw = Allocate((std.HelpInfoAllocator*)((nint)d + 8), _Capacity);
+        *(CmxuViewCache.HelpInfo**)((nint)d + 12) = _Raw;
+        *(CmxuViewCache.HelpInfo**)((nint)d + 16) = _Raw;
+        *(int*)((nint)d + 20) = (int)((int)_Capacity * 84 + (nint)_Raw);
         return true;
     }
     unsafe internal static void Tidy(std.HelpInfoVector* d)
     {
-        CmxuViewCache.HelpInfo* _First = *(CmxuViewCache.HelpInfo**)((nint)d + (nint)12);
+        CmxuViewCache.HelpInfo* _First = *(CmxuViewCache.HelpInfo**)((nint)d + 12);
         if (_First != null)
         {
-            DestroyRange(_First, *(CmxuViewCache.HelpInfo**)((nint)d + (nint)16), (std.HelpInfoAllocator*)((nint)d + (nint)8));
-            delete(*(void**)((nint)d + (nint)12));
+            DestroyRange(_First, *(CmxuViewCache.HelpInfo**)((nint)d + 16), (std.HelpInfoAllocator*)((nint)d + 8));
+            delete(*(void**)((nint)d + 12));
         }
-        *(int*)((nint)d + (nint)12) = 0;
-        *(int*)((nint)d + (nint)16) = 0;
-        *(int*)((nint)d + (nint)20) = 0;
+        *(int*)((nint)d + 12) = 0;
+        *(int*)((nint)d + 16) = 0;
+        *(int*)((nint)d + 20) = 0;
     }
     unsafe internal static sbyte* NodeIsNil(std.NiimTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)85);
+        return (sbyte*)((nint)_Pnode + 85);
     }
     unsafe internal static std.NiimTreeVal._Node** Root(std.NiimMap* d)
     {
-        return (std.NiimTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 4);
+        return (std.NiimTreeVal._Node**)(*(int*)((nint)d + 24) + 4);
     }
     unsafe internal static std.HelpInfoIterator* Begin(std.HelpInfoVector* d, std.HelpInfoIterator* h)
     {
-        CmxuViewCache.HelpInfo* _First = *(CmxuViewCache.HelpInfo**)((nint)d + (nint)12);
+        CmxuViewCache.HelpInfo* _First = *(CmxuViewCache.HelpInfo**)((nint)d + 12);
         *(int*)h = 0;
-        if (!((uint)_First <= (uint)(*(int*)((nint)d + (nint)16))))
+        if (!((uint)_First <= (uint)(*(int*)((nint)d + 16))))
         {
             _invalid_parameter_noinfo();
         }
         *(int*)h = *(int*)d;
-        *(CmxuViewCache.HelpInfo**)((nint)h + (nint)4) = _First;
+        *(CmxuViewCache.HelpInfo**)((nint)h + 4) = _First;
         return h;
     }
     unsafe internal static std.HelpInfoIterator* End(std.HelpInfoVector* d, std.HelpInfoIterator* h)
     {
-        CmxuViewCache.HelpInfo* _Mylast = *(CmxuViewCache.HelpInfo**)((nint)d + (nint)16);
+        CmxuViewCache.HelpInfo* _Mylast = *(CmxuViewCache.HelpInfo**)((nint)d + 16);
         *(int*)h = 0;
-        if (!((uint)(*(int*)((nint)d + (nint)12)) <= (uint)_Mylast))
+        if (!((uint)(*(int*)((nint)d + 12)) <= (uint)_Mylast))
         {
             _invalid_parameter_noinfo();
         }
         *(int*)h = *(int*)d;
-        *(CmxuViewCache.HelpInfo**)((nint)h + (nint)4) = _Mylast;
+        *(CmxuViewCache.HelpInfo**)((nint)h + 4) = _Mylast;
         return h;
     }
     unsafe internal static void Destroy(std.HelpInfoVector* d, CmxuViewCache.HelpInfo* _First, CmxuViewCache.HelpInfo* _Last)
     {
-        DestroyRange(_First, _Last, (std.HelpInfoAllocator*)((nint)d + (nint)8));
+        DestroyRange(_First, _Last, (std.HelpInfoAllocator*)((nint)d + 8));
     }
     unsafe internal static void Deallocate(std.HelpInfoAllocator* d, CmxuViewCache.HelpInfo* _Ptr, uint count)
     {
@@ -534,7 +534,7 @@ internal partial class Module1
     }
     unsafe internal static sbyte* NodeColor(std.NiimTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)84);
+        return (sbyte*)((nint)_Pnode + 84);
     }
     unsafe internal static void EraseSubtree(std.NiimMap* d, std.NiimTreeVal._Node* _Rootnode)
     {
@@ -545,7 +545,7 @@ internal partial class Module1
             {
                 EraseSubtree(d, _Rootnode->_Right);
                 _Rootnode = _Rootnode->_Left;
-                std.NiimPair* _Vals = (std.NiimPair*)((nint)_Node + (nint)12);
+                std.NiimPair* _Vals = (std.NiimPair*)((nint)_Node + 12);
                 NIIMCleanup((NiimGuid*)_Vals);
                 delete(_Node);
                 _Node = _Rootnode;
@@ -555,7 +555,7 @@ internal partial class Module1
     }
     unsafe internal static void Destroy(std.NiimNodeAllocator* d, std.NiimTreeVal._Node* _Ptr)
     {
-        std.NiimPair* _Vals = (std.NiimPair*)((nint)_Ptr + (nint)12);
+        std.NiimPair* _Vals = (std.NiimPair*)((nint)_Ptr + 12);
         NIIMCleanup((NiimGuid*)_Vals);
     }
     unsafe internal static void EraseSubtree(std.CookieSet* d, std.CookieTreeVal._Node* _Rootnode)
@@ -581,7 +581,7 @@ internal partial class Module1
 
         if (_Count > 0)
         {
-            memmove_s((void*)_Dest, (uint)_Count_bytes, (void*)_First, (uint)_Count_bytes);
+            memmove_s(_Dest, (uint)_Count_bytes, _First, (uint)_Count_bytes);
         }
         return (CmxuViewCache.ViewInfo***)_Ans;
     }
@@ -607,7 +607,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)_Ptr, (void*)_Ptr);
+                delete(_Ptr, _Ptr);
             }
         }
     }
@@ -621,7 +621,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) != *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) != *(int*)((nint)_Right + 4);
     }
     unsafe internal static void ReleaseGuard(std.AuxProxyGuard* d)
     {
@@ -662,11 +662,11 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool CommandIdEquals(CmxCmdID* d, _mxCmdID* other)
     {
-        return IsEqualGUID((_GUID*)d, (_GUID*)other) != 0 && *(int*)((nint)d + (nint)16) == *(int*)((nint)other + (nint)16);
+        return IsEqualGUID((_GUID*)d, (_GUID*)other) != 0 && *(int*)((nint)d + 16) == *(int*)((nint)other + 16);
     }
     unsafe internal static void Destroy(std.CommandPair* d)
     {
-        DestroyItemCommand((CmxuItemCommand*)((nint)d + (nint)4));
+        DestroyItemCommand((CmxuItemCommand*)((nint)d + 4));
     }
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool NotEqual(std.CommandMap.const_iterator* d, std.CommandMap.const_iterator* _Right)
@@ -676,7 +676,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        return *(int*)((nint)d + (nint)4) != *(int*)((nint)_Right + (nint)4);
+        return *(int*)((nint)d + 4) != *(int*)((nint)_Right + 4);
     }
     unsafe internal static void ReleaseGuard(std.ProxyGuard8* d)
     {
@@ -688,11 +688,11 @@ internal partial class Module1
     }
     unsafe internal static sbyte* NodeColor(std.CommandTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)132);
+        return (sbyte*)((nint)_Pnode + 132);
     }
     unsafe internal static sbyte* NodeIsNil(std.CommandTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)133);
+        return (sbyte*)((nint)_Pnode + 133);
     }
     unsafe internal static std.CommandTreeVal._Node** NodeLeft(std.CommandTreeVal._Node* _Pnode)
     {
@@ -708,7 +708,7 @@ internal partial class Module1
     }
     unsafe internal static std.CommandTreeVal._Node** Root(std.CommandMap* d)
     {
-        return (std.CommandTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 4);
+        return (std.CommandTreeVal._Node**)(*(int*)((nint)d + 24) + 4);
     }
     unsafe internal static void Deallocate(std.CommandNodeAllocator* d, std.CommandTreeVal._Node* _Ptr, uint count)
     {
@@ -716,12 +716,12 @@ internal partial class Module1
     }
     unsafe internal static void Destroy(std.CommandNodeAllocator* d, std.CommandTreeVal._Node* _Ptr)
     {
-        std.CommandPair* _Vals = (std.CommandPair*)((nint)_Ptr + (nint)12);
-        DestroyItemCommand((CmxuItemCommand*)((nint)_Vals + (nint)4));
+        std.CommandPair* _Vals = (std.CommandPair*)((nint)_Ptr + 12);
+        DestroyItemCommand((CmxuItemCommand*)((nint)_Vals + 4));
     }
     unsafe internal static sbyte* NodeIsNil(std.IdTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)21);
+        return (sbyte*)((nint)_Pnode + 21);
     }
     unsafe internal static std.IdTreeVal._Node** NodeLeft(std.IdTreeVal._Node* _Pnode)
     {
@@ -737,7 +737,7 @@ internal partial class Module1
     }
     unsafe internal static std.IdTreeVal._Node** Root(std.IdSet* d)
     {
-        return (std.IdTreeVal._Node**)(*(int*)((nint)d + (nint)24) + 4);
+        return (std.IdTreeVal._Node**)(*(int*)((nint)d + 24) + 4);
     }
     unsafe internal static void Deallocate(std.IdNodeAllocator* d, std.IdTreeVal._Node* _Ptr, uint count)
     {
@@ -745,7 +745,7 @@ internal partial class Module1
     }
     unsafe internal static sbyte* NodeColor(std.IdTreeVal._Node* _Pnode)
     {
-        return (sbyte*)((nint)_Pnode + (nint)20);
+        return (sbyte*)((nint)_Pnode + 20);
     }
     unsafe internal static void EraseSubtree(std.IdSet* d, std.IdTreeVal._Node* _Rootnode)
     {
@@ -771,8 +771,8 @@ internal partial class Module1
             {
                 EraseSubtree(d, _Rootnode->_Right);
                 _Rootnode = _Rootnode->_Left;
-                std.CommandPair* _Vals = (std.CommandPair*)((nint)_Node + (nint)12);
-                DestroyItemCommand((CmxuItemCommand*)((nint)_Vals + (nint)4));
+                std.CommandPair* _Vals = (std.CommandPair*)((nint)_Node + 12);
+                DestroyItemCommand((CmxuItemCommand*)((nint)_Vals + 4));
                 delete(_Node);
                 _Node = _Rootnode;
             }
@@ -789,11 +789,11 @@ internal partial class Module1
     }
     unsafe internal static std.ElementType* ElementAt(std.WStringVector* d, uint _Pos)
     {
-        if (_Pos >= (uint)((*(int*)((nint)d + (nint)16) - *(int*)((nint)d + (nint)12)) / 28))
+        if (_Pos >= (uint)((*(int*)((nint)d + 16) - *(int*)((nint)d + 12)) / 28))
         {
             _invalid_parameter_noinfo();
         }
-        return (std.ElementType*)((int)(_Pos * 28u) + *(int*)((nint)d + (nint)12));
+        return (std.ElementType*)((int)(_Pos * 28u) + *(int*)((nint)d + 12));
     }
     unsafe internal static void ReleaseGuard(std.ProxyGuard10* d)
     {
@@ -805,24 +805,24 @@ internal partial class Module1
     }
     unsafe internal static void Tidy(std.WStringVector* d)
     {
-        std.ElementType* _First = (std.ElementType*)*(int*)((nint)d + (nint)12);
+        std.ElementType* _First = (std.ElementType*)*(int*)((nint)d + 12);
         if (_First != null)
         {
-            std.ElementType* _Last = (std.ElementType*)*(int*)((nint)d + (nint)16);
+            std.ElementType* _Last = (std.ElementType*)*(int*)((nint)d + 16);
             std.ElementType* destroy = _First;
             if (destroy != _Last)
             {
                 do
                 {
                     DestroyStdWString(destroy);
-                    destroy = (std.ElementType*)((nint)destroy + (nint)28);
+                    destroy = (std.ElementType*)((nint)destroy + 28);
                 } while (destroy != _Last);
             }
-            delete((void*)*(int*)((nint)d + (nint)12));
+            delete((void*)*(int*)((nint)d + 12));
         }
-        *(int*)((nint)d + (nint)12) = 0;
-        *(int*)((nint)d + (nint)16) = 0;
-        *(int*)((nint)d + (nint)20) = 0;
+        *(int*)((nint)d + 12) = 0;
+        *(int*)((nint)d + 16) = 0;
+        *(int*)((nint)d + 20) = 0;
     }
     unsafe internal static void Destroy(std.WStringVector* d, std.ElementType* _First, std.ElementType* _Last)
     {
@@ -831,7 +831,7 @@ internal partial class Module1
             do
             {
                 DestroyStdWString(_First);
-                _First = (std.ElementType*)((nint)_First + (nint)28);
+                _First = (std.ElementType*)((nint)_First + 28);
             }
             while (_First != _Last);
         }
