@@ -1,7 +1,7 @@
 /*
- * Item help: the help window (two panes in a splitter) and its help info. The module's own pieces
- * behind the first commit's help functions: creating the window, its message maps, the deferred
- * update of the panes, the splitter layout, the current item and clearing the help info.
+ * Item help: the help window (two panes in a splitter) and its help info. The pieces behind the
+ * help handlers: creating the window, its message maps, the deferred update of the panes, the
+ * splitter layout, the current item and clearing the help info.
  */
 internal static unsafe partial class Module1
 {

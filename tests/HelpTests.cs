@@ -2,7 +2,7 @@ using System.Threading;
 using Xunit;
 using HelpType = __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016;
 
-// Job 10: item help info and the help window's panes and splitter.
+// Item help info and the help window's panes and splitter.
 [Collection("help")]
 public unsafe class HelpTests
 {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace mswUI.Tests
 {
-	// Job 15: BSTRs, CString assignment and the wide-string vector helpers, on @new memory.
+	// BSTRs, CString assignment and the wide-string vector helpers, on @new memory.
 	public unsafe class StringTests
 	{
 		static std.ElementType* Strings(params string[] values)
