@@ -45,12 +45,12 @@ internal partial class Module1
         return ItemToolBarQueryInterface((CmxuItemToolBar*)((int)self - 8), iid, ppvObject);
     }
 
-    internal static unsafe int NoOpQueryStub(ToolBarWrapper* self, uint value, char** text, uint* size)
+    internal static unsafe int NoOpQueryToolBar(ToolBarWrapper* self, uint value, char** text, uint* size)
     {
         return 0;
     }
 
-    internal static unsafe int NoOpQueryStubB(SecondaryWrapper* self, uint value, char** text, uint* size)
+    internal static unsafe int NoOpQuerySecondary(SecondaryWrapper* self, uint value, char** text, uint* size)
     {
         return 0;
     }
@@ -399,7 +399,7 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe int NoOpQueryX(GenericWrapper* self, uint value, char** text, uint* size)
+    internal static unsafe int NoOpQueryGeneric(GenericWrapper* self, uint value, char** text, uint* size)
     {
         return 0;
     }
