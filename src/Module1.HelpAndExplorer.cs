@@ -823,7 +823,7 @@ internal partial class Module1
 		HWND__* hWnd = (HWND__*)GetExplorerFrameHwnd();
 		if (hWnd == null)
 		{
-			return -2147467259;
+			return HResultFailed;
 		}
 		return (SendMessageW(hWnd, 1141u, 0u, 0) == 0) ? 1 : 0;
 	}

@@ -171,17 +171,17 @@ internal partial class Module1
 
     internal static unsafe int HandleWizardCommand(CmxuMaxObserver* self, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0032 wizard, char* systemContext, char* miscParams)
     {
-        return -2147467263;
+        return HResultNotImplemented;
     }
 
     internal static unsafe int HandleQueuedJob(CmxuMaxObserver* self, ImxQueueableJob* job)
     {
-        return -2147467263;
+        return HResultNotImplemented;
     }
 
     internal static unsafe int HandleObjectChanged(CmxuMaxObserver* self, NiimGuid* objectID, int activeViewsOnly, int asynchronous, uint msg, uint param1, uint param2)
     {
-        return -2147467263;
+        return HResultNotImplemented;
     }
 
     internal static unsafe void RegisterExitHandler()
@@ -195,27 +195,27 @@ internal partial class Module1
 
     internal static unsafe int GetItemText(CmxuMaxObserver* self, _GUID id, uint index, char* text)
     {
-        return -2147467263;
+        return HResultNotImplemented;
     }
 
     internal static unsafe int GetStatusBarSite(CmxuMaxObserver* self, _GUID id, ImxStatusbarSite** statusBar)
     {
-        return -2147467263;
+        return HResultNotImplemented;
     }
 
     internal static unsafe int RemoveObjects(CmxuMaxObserver* self, _GUID* objectIDs, uint numIDs)
     {
-        return -2147467259;
+        return HResultFailed;
     }
 
     internal static unsafe int EnumerateObjects(CmxuMaxObserver* self, IEnumNIIM* enumerator)
     {
-        return -2147467259;
+        return HResultFailed;
     }
 
     internal static unsafe int GetToolbarWindow(CmxuMaxObserver* self, ImxToolbar* toolbar, HWND__** wnd)
     {
-        return -2147467259;
+        return HResultFailed;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

@@ -14,7 +14,7 @@ internal static unsafe partial class Module1
 		{
 			splashMap = AfxMessageMap(
 				(SplashStartMessage, (w, wParam, lParam) => StartSplashTimer((CmxuSplashScreen*)w, wParam, lParam)),
-				(0x113u, (w, wParam, lParam) => { OnSplashTimer((CmxuSplashScreen*)w, wParam); return 0; }),
+				(WM_TIMER, (w, wParam, lParam) => { OnSplashTimer((CmxuSplashScreen*)w, wParam); return 0; }),
 				(0x112u, (w, wParam, lParam) => { OnSystemCommand((CmxuSplashScreen*)w, wParam, lParam); return 0; }),
 				(0x14u, (w, wParam, lParam) => OnEraseBackground((CmxuSplashScreen*)w, wParam, lParam)),
 				(0x07u, (w, wParam, lParam) => { OnFocusChanged((CWnd*)w, GetWindowFromHandle((HWND__*)wParam)); return 0; }));

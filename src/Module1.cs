@@ -611,8 +611,8 @@ internal partial class Module1
             }
         }
     }
-    unsafe internal static int EnumUndoActions(CmxuActionStack* d, ImxEnumActions** enumerator) => unchecked((int)0x80004001);
-    unsafe internal static int EnumRedoActions(CmxuActionStack* d, ImxEnumActions** enumerator) => unchecked((int)0x80004001);
+    unsafe internal static int EnumUndoActions(CmxuActionStack* d, ImxEnumActions** enumerator) => HResultNotImplemented;
+    unsafe internal static int EnumRedoActions(CmxuActionStack* d, ImxEnumActions** enumerator) => HResultNotImplemented;
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool NotEqual(std.NiimTree.InsertCommitData* d, std.NiimTree.InsertCommitData* _Right)
     {
