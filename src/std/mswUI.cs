@@ -378,8 +378,8 @@ internal partial class Module1
 
 	internal unsafe static void CenterSplashWindow(CWnd* window)
 	{
-		// Does nothing while SplashInsertAfter is null; otherwise the window at offset 32 of SplashInsertAfter is passed to
-		// WindowSetPos.
+		// Does nothing while SplashInsertAfter is null; otherwise the window at offset 32 of
+		// SplashInsertAfter is passed to WindowSetPos.
 		if (SplashInsertAfter != null)
 		{
 			WindowSetPos(window, (CWnd*)(*(int*)((nint)SplashInsertAfter + 32)), 0, 0, 0, 0, 19u);
@@ -804,9 +804,9 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Reference-counted set-up: the first caller creates the lock object through AllocInitLock and resets
-	/// InitLockCount to 0. Every caller then increments InitLockCount, which ReleaseInitLock later
-	/// decrements.
+	/// Reference-counted set-up: the first caller creates the lock object through AllocInitLock and
+	/// resets InitLockCount to 0. Every caller then increments InitLockCount, which ReleaseInitLock
+	/// later decrements.
 	/// </summary>
 	[DebuggerStepThrough]
 	internal unsafe static void EnsureLockInitialized()
